@@ -7,6 +7,7 @@ using System.Drawing.Drawing2D;
 using Microsoft.Reporting;
 using Microsoft.Reporting.WinForms;
 using GPSLoggerVideoLink3.Data;
+using GPSLoggerVideoLink3.Common;
 
 namespace GPSLoggerVideoLink3
 {

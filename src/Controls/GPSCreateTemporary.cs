@@ -929,7 +929,7 @@ namespace GPSLoggerVideoLink3.Controls
 			VideoInfo vInfo_sub = (isMain) ? prjData.videoInfo1_sub : prjData.videoInfo2_sub;
 
 			bool isValidSubImage = (isMain) ? prjData.rectSubCameraImageDispFlg : prjData.rectSubCameraImageDispFlg2;
-			bool isChangeMain = (isMain) ? prjData.rectSubCameraImageChangeMainFlg : prjData.rectSubCameraImageChangeMainFlg;
+			bool isChangeMain = (isMain) ? prjData.rectSubCameraImageChangeMainFlg : prjData.rectSubCameraImageChangeMainFlg2;
 			// When the sub camera is made the main picture, paths and video info are swapped.
 			// Everything below then treats the sub file as the base.
 			if( isChangeMain && !movSub.Equals("") && isValidSubImage )
