@@ -16,6 +16,226 @@ namespace GPSLoggerVideoLink3.Controls
     /// </summary>
     public class GPSLapDataControlForm : Form
     {
+        public ProjectData prjData;
+        private MainWindow mainWindow;
+        public DataGridView gridMain;
+        public DataGridView gridSub;
+        public ComboBox startSectorBox = new ComboBox();
+        internal GPSPrintOut printOut = new GPSPrintOut();
+        public Label messageLabel = new Label();
+
+        public GPSLapDataControlForm(ProjectData prjData, MainWindow mainWindow)
+        {
+            this.prjData = prjData;
+            this.mainWindow = mainWindow;
+            printOut.rptViewer = new Microsoft.Reporting.WinForms.ReportViewer();
+            Text = Resources.GPS_LapList_GroupBox1;
+            ClientSize = new Size(1000, 500);
+
+            FlowLayoutPanel commands = new FlowLayoutPanel();
+            commands.Dock = DockStyle.Top;
+            commands.Height = 32;
+            Label startSectorLabel = new Label();
+            startSectorLabel.Text = Resources.GPS_LapList_Label_StartSector;
+            startSectorLabel.AutoSize = true;
+            commands.Controls.Add(startSectorLabel);
+            startSectorBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            fillStartSector();
+            startSectorBox.SelectedIndexChanged += startSectorBox_SelectedIndexChanged;
+            commands.Controls.Add(startSectorBox);
+            addButton(commands, Resources.GPS_FileMenuFile_Print, (s, e) => print(false));
+            addButton(commands, Resources.GPS_Report_Title, (s, e) => print(true));
+            messageLabel.AutoSize = true;
+            commands.Controls.Add(messageLabel);
+
+            SplitContainer grids = new SplitContainer();
+            grids.Dock = DockStyle.Fill;
+            grids.Orientation = Orientation.Horizontal;
+            gridMain = createGrid(grids.Panel1, Resources.GPS_LapList_Label_Main, true);
+            gridSub = createGrid(grids.Panel2, Resources.GPS_LapList_Label_Sub, false);
+            grids.Panel2Collapsed = prjData.lapDataList2.Count == 0;
+            Controls.Add(grids);
+            Controls.Add(commands);
+        }
+
+        private void addButton(Control parent, string text, EventHandler handler)
+        {
+            Button button = new Button();
+            button.Text = text;
+            button.AutoSize = true;
+            button.Click += handler;
+            parent.Controls.Add(button);
+        }
+
+        /// <summary>
+        /// One item a sector as GPSGraphWindow.setStartSecotr fills its own, the default item
+        /// when there are no sector lines.
+        /// </summary>
+        private void fillStartSector()
+        {
+            int sectorCount = (prjData.sectorLineInfo.Count == 0) ? 0 : prjData.sectorLineInfo.Count + 1;
+            string[] sectorName = {Resources.GPS_LapList_Label_StartSector_SectorName1,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName2,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName3,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName4,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName5,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName6,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName7,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName8,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName9,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName10,
+                                   Resources.GPS_LapList_Label_StartSector_SectorName11};
+            if (sectorCount == 0)
+            {
+                startSectorBox.Items.Add(Resources.GPS_LapList_ComboBox_Default);
+            }
+            for (int i = 0; i < sectorCount; i++)
+            {
+                startSectorBox.Items.Add(sectorName[i]);
+            }
+            startSectorBox.SelectedIndex = (prjData.startSector < startSectorBox.Items.Count) ? prjData.startSector : 0;
+        }
+
+        private void startSectorBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            prjData.startSector = startSectorBox.SelectedIndex;
+            mainWindow.startSector = startSectorBox.SelectedIndex;
+        }
+
+        /// <summary>
+        /// The lap list rows of log 1 (isMain) or log 2, laid out as in FORMATS.md.
+        /// </summary>
+        public ArrayList getLapListRows(bool isMain)
+        {
+            ArrayList lapDataList = isMain ? prjData.lapDataList : prjData.lapDataList2;
+            ArrayList lapDataOutputList = isMain ? prjData.lapDataOutputList : prjData.lapDataOutputList2;
+            ArrayList sectorDataList = isMain ? prjData.sectorDataList : prjData.sectorDataList2;
+            int lapAdjust = (isMain ? prjData.isExistsFormationLap : prjData.isExistsFormationLap2) ? 0 : 1;
+            ArrayList rows = new ArrayList();
+            for (int i = 0; i < lapDataList.Count; i++)
+            {
+                string[] lapData = (string[])lapDataList[i];
+                string[] output = (string[])lapDataOutputList[i];
+                string[] sectorData = (string[])sectorDataList[i];
+                string[] row = new string[19];
+                row[0] = output[0];
+                row[1] = output[1];
+                Array.Copy(lapData, 2, row, 2, 7);
+                row[3] = (int.Parse(lapData[3]) + lapAdjust).ToString();
+                for (int j = 0; j < 10; j++)
+                {
+                    row[9 + j] = (j <= prjData.sectorLineInfo.Count) ? (sectorData[j] ?? "") : GPSAnalyze.NO_SECTOR;
+                }
+                rows.Add(row);
+            }
+            return rows;
+        }
+
+        private DataGridView createGrid(Control parent, string title, bool isMain)
+        {
+            Label label = new Label();
+            label.Text = title;
+            label.Dock = DockStyle.Top;
+            DataGridView grid = new DataGridView();
+            grid.Dock = DockStyle.Fill;
+            grid.AllowUserToAddRows = false;
+            grid.RowHeadersVisible = false;
+            grid.Columns.Add(new DataGridViewCheckBoxColumn());
+            grid.Columns.Add(new DataGridViewCheckBoxColumn());
+            string[] headers = { Resources.GPS_LapList_Item_Master, Resources.GPS_LapList_Item_Diff, Resources.GPS_LapList_Item_DataName,
+                                 Resources.GPS_LapList_Item_LapNo, Resources.GPS_LapList_Item_RecDate, Resources.GPS_LapList_Item_RecTime,
+                                 Resources.GPS_LapList_Item_Time, Resources.GPS_LapList_Item_MaxSpeed, Resources.GPS_LapList_Item_Distance,
+                                 Resources.GPS_LapList_Item_SectorTime1, Resources.GPS_LapList_Item_SectorTime2, Resources.GPS_LapList_Item_SectorTime3,
+                                 Resources.GPS_LapList_Item_SectorTime4, Resources.GPS_LapList_Item_SectorTime5, Resources.GPS_LapList_Item_SectorTime6,
+                                 Resources.GPS_LapList_Item_SectorTime7, Resources.GPS_LapList_Item_SectorTime8, Resources.GPS_LapList_Item_SectorTime9,
+                                 Resources.GPS_LapList_Item_SectorTime10 };
+            for (int i = 2; i < headers.Length; i++)
+            {
+                grid.Columns.Add("c" + i, "");
+                grid.Columns[i].ReadOnly = true;
+            }
+            for (int i = 0; i < headers.Length; i++)
+            {
+                grid.Columns[i].HeaderText = headers[i];
+            }
+            ArrayList rows = getLapListRows(isMain);
+            foreach (string[] row in rows)
+            {
+                object[] values = new object[row.Length];
+                values[0] = GPSCommon.isTrue(row[0]);
+                values[1] = GPSCommon.isTrue(row[1]);
+                Array.Copy(row, 2, values, 2, row.Length - 2);
+                grid.Rows.Add(values);
+            }
+            markBest(grid, rows);
+            grid.CurrentCellDirtyStateChanged += (s, e) => grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+            grid.CellValueChanged += (s, e) => writeFlag(isMain, e.RowIndex, e.ColumnIndex, grid);
+            parent.Controls.Add(grid);
+            parent.Controls.Add(label);
+            return grid;
+        }
+
+        /// <summary>
+        /// The best lap time gets a LightPink background, the best max speed and sector times red
+        /// text.
+        /// </summary>
+        private void markBest(DataGridView grid, ArrayList rows)
+        {
+            int bestLap = getBestLap(rows, 0);
+            if (bestLap >= 0)
+            {
+                grid.Rows[bestLap].Cells[6].Style.BackColor = Color.LightPink;
+            }
+            int bestSpeed = getBestLap(rows, -1);
+            if (bestSpeed >= 0)
+            {
+                grid.Rows[bestSpeed].Cells[7].Style.ForeColor = Color.Red;
+            }
+            for (int j = 0; j < 10; j++)
+            {
+                int bestSector = getBestLap(rows, 10 + j);
+                if (bestSector >= 0)
+                {
+                    grid.Rows[bestSector].Cells[9 + j].Style.ForeColor = Color.Red;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes a ticked or unticked output (column 0) or compare (column 1) flag back into the
+        /// project.
+        /// </summary>
+        private void writeFlag(bool isMain, int row, int column, DataGridView grid)
+        {
+            if (row < 0 || column > 1)
+            {
+                return;
+            }
+            ArrayList lapDataOutputList = isMain ? prjData.lapDataOutputList : prjData.lapDataOutputList2;
+            ((string[])lapDataOutputList[row])[column] = true.Equals(grid.Rows[row].Cells[column].Value) ? "True" : "False";
+        }
+
+        /// <summary>
+        /// Prints log 1's laps with four sector columns, or with ten (isTenSectors).
+        /// </summary>
+        public void print(bool isTenSectors)
+        {
+            ArrayList rows = getLapListRows(true);
+            if (rows.Count == 0)
+            {
+                messageLabel.Text = Resources.GPS_ErrorMsg_NoPrintData;
+                return;
+            }
+            if (isTenSectors)
+            {
+                printOut.Print_LapData_H(rows);
+            }
+            else
+            {
+                printOut.Print_LapData(rows);
+            }
+        }
+
         /// <summary>
         /// The row with the best value of a lap list (rows laid out as in FORMATS.md): mode 0 the
         /// smallest lap time (column 6), -1 the largest max speed (7), 10 to 19 the smallest time
