@@ -515,8 +515,69 @@ namespace GPSLoggerVideoLink3.Window
             return form;
         }
 
-        public void createOverlay()
+        /// <summary>
+        /// Writes the overlay data and AviSynth scripts of video 1, and of video 2 when it is set,
+        /// in the background, then shows the scripts' paths.
+        /// </summary>
+        public BackgroundWorker createOverlay()
         {
+            string missing = getMissingLapData();
+            if (missing == null && prjData.videoInfo1.videoFilePath.Equals(""))
+            {
+                missing = Resources.GPS_ErrorMsg_Check_NoVideo1;
+            }
+            if (missing != null)
+            {
+                showMessage(missing);
+                return null;
+            }
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.WorkerReportsProgress = true;
+            worker.DoWork += (s, e) => e.Result = writeOverlay(worker);
+            worker.ProgressChanged += (s, e) => showMessage(Resources.GPS_Common_Message_Progress + " " + e.ProgressPercentage + "%");
+            worker.RunWorkerCompleted += (s, e) => showMessage((e.Error != null) ? Resources.GPS_ErrorMsg_OutputTemporaryFile + " " + e.Error.Message : Resources.GPS_MainWnd_Message_StartCreateMovie + " " + string.Join(", ", (string[])e.Result));
+            worker.RunWorkerAsync();
+            return worker;
+        }
+
+        /// <summary>
+        /// The overlay of video 1, then of video 2 when it is set; the paths of the scripts.
+        /// </summary>
+        public string[] writeOverlay(BackgroundWorker worker)
+        {
+            float[][] lapLengthList = { getLapDistances(prjData.lapDataList), getLapDistances(prjData.lapDataList2) };
+            float maxLapLength = 0;
+            float maxSpeed = 0;
+            foreach (ArrayList lapDataList in new ArrayList[] { prjData.lapDataList, prjData.lapDataList2 })
+            {
+                foreach (string[] lapData in lapDataList)
+                {
+                    maxLapLength = Math.Max(maxLapLength, float.Parse(lapData[8], CultureInfo.InvariantCulture));
+                    maxSpeed = Math.Max(maxSpeed, float.Parse(lapData[7], CultureInfo.InvariantCulture));
+                }
+            }
+            int bestLap = GPSLapDataControlForm.getBestLap(prjData.lapDataList, 0);
+            GPSCreateTemporary createTemporary = new GPSCreateTemporary(prjData, new ArrayList(), new ArrayList(), bestLap, maxLapLength, maxSpeed, lapLengthList);
+            ArrayList paths = new ArrayList();
+            paths.Add(createTemporary.outputTemporaryFile(worker, true));
+            if (!prjData.videoInfo2.videoFilePath.Equals("") && prjData.lapDataList2.Count > 0)
+            {
+                paths.Add(createTemporary.outputTemporaryFile(worker, false));
+            }
+            return (string[])paths.ToArray(typeof(string));
+        }
+
+        /// <summary>
+        /// The distance of each lap in km (column 8 of the lap rows).
+        /// </summary>
+        private static float[] getLapDistances(ArrayList lapDataList)
+        {
+            float[] distances = new float[lapDataList.Count];
+            for (int i = 0; i < lapDataList.Count; i++)
+            {
+                distances[i] = float.Parse(((string[])lapDataList[i])[8], CultureInfo.InvariantCulture);
+            }
+            return distances;
         }
     }
 }

@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.IO;
+using GPSLoggerVideoLink3.Common;
+using GPSLoggerVideoLink3.Data;
+using Xunit;
+
+namespace GPSLoggerVideoLink3.Tests
+{
+    public class ReadDataTests
+    {
+        [Fact]
+        public void readNmeaData_readsEveryRowAtTheLoggersRate()
+        {
+            string folder = TrackMaker.newFolder();
+            ProjectData prj = new ProjectData();
+            Directory.CreateDirectory(GPSPath.temporaryDirPath);
+            ArrayList rows = GPSReadData.readNmeaData(TrackMaker.writeLog(folder, "a.txt", 10, 0), prj, true);
+
+            Assert.Equal(5, prj.gpsRate);
+            Assert.Equal(50, rows.Count);
+            string[] third = (string[])rows[2];
+            Assert.EndsWith(".400", third[1]);
+            Assert.Equal(17, third.Length);
+            Assert.Equal("A", third[2]);
+        }
+
+        [Fact]
+        public void readNmeaData_withSourceName_keepsRowsAndTakesTheRateFromTheCommonGap()
+        {
+            string folder = TrackMaker.newFolder();
+            string path = Path.Combine(folder, "b.txt");
+            File.WriteAllLines(path, TrackMaker.nmeaRows(4, 0, true));
+            ProjectData prj = new ProjectData();
+
+            ArrayList rows = GPSReadData.readNmeaData(path, "source.nmea", prj, false);
+
+            Assert.Equal(20, rows.Count);
+            Assert.Equal(5, prj.gpsRate2);
+            Assert.Equal("source.nmea", ((string[])rows[0])[16]);
+        }
+
+        [Fact]
+        public void readNmeaData_fileWithoutGpsRows_givesNoRows()
+        {
+            string path = Path.Combine(TrackMaker.newFolder(), "empty.txt");
+            File.WriteAllText(path, "no gps here\nsecond line\n");
+
+            Assert.Empty(GPSReadData.readNmeaData(path, new ProjectData(), true));
+        }
+
+        /// <summary>
+        /// An MP4 whose GPS track (handler "DYI GPS") holds one NMEA row a sample.
+        /// </summary>
+        private static string writeMp4(string folder, string[] samples)
+        {
+            MemoryStream file = new MemoryStream();
+            writeBox(file, "ftyp", new byte[] { (byte)'i', (byte)'s', (byte)'o', (byte)'m', 0, 0, 2, 0 });
+            long mdatStart = file.Length + 8;
+            MemoryStream mdat = new MemoryStream();
+            foreach (string sample in samples)
+            {
+                byte[] bytes = System.Text.Encoding.ASCII.GetBytes(sample);
+                mdat.Write(bytes, 0, bytes.Length);
+            }
+            writeBox(file, "mdat", mdat.ToArray());
+
+            MemoryStream stsz = new MemoryStream();
+            writeInt(stsz, 0);
+            writeInt(stsz, 0);
+            writeInt(stsz, samples.Length);
+            MemoryStream stco = new MemoryStream();
+            writeInt(stco, 0);
+            writeInt(stco, samples.Length);
+            long offset = mdatStart;
+            foreach (string sample in samples)
+            {
+                writeInt(stsz, sample.Length);
+                writeInt(stco, (int)offset);
+                offset += sample.Length;
+            }
+            MemoryStream hdlr = new MemoryStream();
+            hdlr.Write(new byte[24], 0, 24);
+            hdlr.WriteByte(7);
+            hdlr.Write(System.Text.Encoding.ASCII.GetBytes("DYI GPS"), 0, 7);
+            byte[] stbl = concat(box("stsz", stsz.ToArray()), box("stco", stco.ToArray()));
+            byte[] mdia = concat(box("hdlr", hdlr.ToArray()), box("minf", box("stbl", stbl)));
+            writeBox(file, "moov", box("trak", box("mdia", mdia)));
+
+            string path = Path.Combine(folder, "gps.MP4");
+            File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
+
+        private static byte[] box(string type, byte[] body)
+        {
+            MemoryStream stream = new MemoryStream();
+            writeBox(stream, type, body);
+            return stream.ToArray();
+        }
+
+        private static void writeBox(Stream stream, string type, byte[] body)
+        {
+            writeInt(stream, body.Length + 8);
+            stream.Write(System.Text.Encoding.ASCII.GetBytes(type), 0, 4);
+            stream.Write(body, 0, body.Length);
+        }
+
+        private static void writeInt(Stream stream, int value)
+        {
+            stream.Write(new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }, 0, 4);
+        }
+
+        private static byte[] concat(byte[] a, byte[] b)
+        {
+            byte[] result = new byte[a.Length + b.Length];
+            a.CopyTo(result, 0);
+            b.CopyTo(result, a.Length);
+            return result;
+        }
+
+        [Fact]
+        public void readNmeaDataFromMP4_extractsTheGpsTrackSamples()
+        {
+            Directory.CreateDirectory(GPSPath.temporaryDirPath);
+            string[] samples = TrackMaker.nmeaRows(6, 0).ToArray();
+            string mp4 = writeMp4(TrackMaker.newFolder(), samples);
+
+            string text = GPSReadData.readNmeaDataFromMP4(mp4);
+            Assert.Equal(samples, File.ReadAllLines(text));
+
+            ProjectData prj = new ProjectData();
+            ArrayList rows = GPSReadData.readNmeaData(mp4, prj, true);
+            Assert.Equal(30, rows.Count);
+            Assert.Equal(5, prj.gpsRate);
+        }
+
+        [Fact]
+        public void readNmeaDataFromMP4_fileWithoutGpsTrack_givesNoRows()
+        {
+            Directory.CreateDirectory(GPSPath.temporaryDirPath);
+            string path = Path.Combine(TrackMaker.newFolder(), "video.MP4");
+            File.WriteAllBytes(path, box("ftyp", new byte[8]));
+
+            Assert.Empty(GPSReadData.readNmeaData(path, new ProjectData(), true));
+        }
+
+        [Fact]
+        public void readCSV_readsTheBlockAskedForAndMarksLaterBlocks()
+        {
+            string path = Path.Combine(TrackMaker.newFolder(), "course.csv");
+            File.WriteAllText(path, "<path>\n139.0,35.0\n139.1,35.1\n<path>\n139.2,35.2\n");
+
+            ArrayList first = GPSReadData.readCSV(path, 1);
+            Assert.Equal(new[] { "PATH", "PATH" }, (string[])first[0]);
+            Assert.Equal(new[] { "139.0", "35.0" }, (string[])first[1]);
+            Assert.Equal(new[] { "PATH", "PATH" }, (string[])first[3]);
+            Assert.Equal(5, first.Count);
+
+            ArrayList second = GPSReadData.readCSV(path, 2);
+            Assert.Equal(new[] { "139.2", "35.2" }, (string[])second[1]);
+            Assert.Empty(GPSReadData.readCSV(path, 3));
+        }
+
+        [Fact]
+        public void readCRS_pairsTwoLinesARecord()
+        {
+            string path = Path.Combine(TrackMaker.newFolder(), "course.crs");
+            File.WriteAllText(path, "SP1\n139.0\n35.0\n139.1\n35.1\n");
+
+            ArrayList rows = GPSReadData.readCRS(path, 1);
+            Assert.Equal(3, rows.Count);
+            Assert.Equal(new[] { "139.0", "35.0" }, (string[])rows[1]);
+            Assert.Equal(new[] { "139.1", "35.1" }, (string[])rows[2]);
+        }
+    }
+}
