@@ -75,12 +75,12 @@ namespace GPSLoggerVideoLink3.Controls
             partsLayout.Dock = DockStyle.Fill;
             partsLayout.BackColor = Color.DimGray;
             partsLayout.Paint += (s, e) => partsLayout.repaintParts(e.Graphics);
-            partsLayout.Resize += (s, e) => layoutFrame();
             Controls.Add(partsLayout);
             Controls.Add(settings);
             loadLayout();
             titleTextBox.Text = string.Join(Environment.NewLine, getTitleStrings());
             layoutFrame();
+            partsLayout.Resize += (s, e) => layoutFrame();
         }
 
         private void addPartCheckBox(Control parent, int partsKind, string text)

@@ -75,6 +75,20 @@ namespace GPSLoggerVideoLink3.Tests
         }
 
         /// <summary>
+        /// A short test video made with ffmpeg.
+        /// </summary>
+        public static string makeVideo(string folder, string name, int width, int height)
+        {
+            string path = Path.Combine(folder, name);
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ffmpeg",
+                "-v error -y -f lavfi -i testsrc=size=" + width + "x" + height + ":rate=30 -t 2 -pix_fmt yuv420p \"" + path + "\"") { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+            }
+            return path;
+        }
+
+        /// <summary>
         /// The point in degrees (X the longitude) at an angle and a distance from the centre.
         /// </summary>
         public static DPoint pointAt(double angle, double distance)
