@@ -65,7 +65,7 @@ namespace GPSLoggerVideoLink3.Common
                 latCoord[i] = tmpCoord.X;
                 lonCoord[i] = tmpCoord.Y;
                 // 時間
-                time[i] = (1 / (double)rate * i);
+                time[i] = i;
                 // Field 7 is parsed with the current culture, and an empty or non-numeric field
                 // throws.
                 speed[i] = double.Parse(str[7]);
