@@ -74,7 +74,12 @@ namespace GPSLoggerVideoLink3.Controls
 
             partsLayout.Dock = DockStyle.Fill;
             partsLayout.BackColor = Color.DimGray;
-            partsLayout.Paint += (s, e) => partsLayout.repaintParts(e.Graphics);
+            partsLayout.Paint += (s, e) =>
+            {
+                // The video frame, then the parts over it.
+                e.Graphics.FillRectangle(Brushes.Black, (float)paddX, (float)paddY, (float)(videoWidth * rate), (float)(videoHeight * rate));
+                partsLayout.repaintParts(e.Graphics);
+            };
             Controls.Add(partsLayout);
             Controls.Add(settings);
             loadLayout();

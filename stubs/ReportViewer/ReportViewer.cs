@@ -150,6 +150,7 @@ namespace Microsoft.Reporting.WinForms
             DataGridView rows = new DataGridView();
             rows.Dock = DockStyle.Fill;
             rows.ReadOnly = true;
+            rows.AllowUserToAddRows = false;
             if (LocalReport.DataSources.Count > 0)
             {
                 rows.DataSource = LocalReport.DataSources[0].Value;
