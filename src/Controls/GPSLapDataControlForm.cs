@@ -74,24 +74,13 @@ namespace GPSLoggerVideoLink3.Controls
         private void fillStartSector()
         {
             int sectorCount = (prjData.sectorLineInfo.Count == 0) ? 0 : prjData.sectorLineInfo.Count + 1;
-            string[] sectorName = {Resources.GPS_LapList_Label_StartSector_SectorName1,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName2,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName3,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName4,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName5,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName6,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName7,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName8,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName9,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName10,
-                                   Resources.GPS_LapList_Label_StartSector_SectorName11};
             if (sectorCount == 0)
             {
                 startSectorBox.Items.Add(Resources.GPS_LapList_ComboBox_Default);
             }
             for (int i = 0; i < sectorCount; i++)
             {
-                startSectorBox.Items.Add(sectorName[i]);
+                startSectorBox.Items.Add(Resources.ResourceManager.GetString("GPS_LapList_Label_StartSector_SectorName" + (i + 1), Resources.Culture));
             }
             startSectorBox.SelectedIndex = (prjData.startSector < startSectorBox.Items.Count) ? prjData.startSector : 0;
         }
