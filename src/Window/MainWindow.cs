@@ -422,15 +422,12 @@ namespace GPSLoggerVideoLink3.Window
         }
 
         /// <summary>
-        /// Splits each loaded log into laps at the lines and tells how many it found.
+        /// Splits each loaded log into laps at the lines and tells how many it found; without a
+        /// line the logs have no laps.
         /// </summary>
         public void splitLaps()
         {
             string message = "";
-            if (prjData.controlLineInfo.gpsPointStartX == 0 && prjData.trackLineInfo.gpsPointStartX == 0)
-            {
-                return;
-            }
             if (prjData.gpsTrajectory.Count > 0)
             {
                 message += splitLog(true, gpsDataName);
@@ -439,7 +436,10 @@ namespace GPSLoggerVideoLink3.Window
             {
                 message += splitLog(false, gpsDataName2);
             }
-            showMessage(message);
+            if (prjData.controlLineInfo.gpsPointStartX != 0 || prjData.trackLineInfo.gpsPointStartX != 0)
+            {
+                showMessage(message);
+            }
         }
 
         private string splitLog(bool isMain, string dataName)

@@ -52,6 +52,11 @@ namespace GPSLoggerVideoLink3.Tests
             }
             Assert.Equal("-1", ((string[])prj.gpsTrajectory[0])[15]);
             Assert.Equal("-1", ((string[])prj.gpsTrajectory[prj.gpsTrajectory.Count - 1])[15]);
+
+            window.clearLines();
+            Assert.Empty(prj.lapDataList);
+            Assert.Empty(prj.sectorDataList2);
+            Assert.Empty(prj.sectorLineInfo);
             window.Close();
         }
 
