@@ -54,7 +54,7 @@ namespace GPSLoggerVideoLink3.Controls
         /// <summary>
         /// The control pixel of a map pixel.
         /// </summary>
-        public PointF getViewPoint(int mapX, int mapY)
+        private PointF getViewPoint(int mapX, int mapY)
         {
             double scale = Math.Min((double)(Width - 2 * MARGIN) / Math.Max(1, drawMaxX - drawMinX), (double)(Height - 2 * MARGIN) / Math.Max(1, drawMaxY - drawMinY));
             return new PointF((float)(Width / 2 + (mapX - drawMinX - bDrawCentorX) * scale), (float)(Height / 2 + (mapY - drawMinY - bDrawCentorY) * scale));

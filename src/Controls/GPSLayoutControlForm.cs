@@ -153,7 +153,6 @@ namespace GPSLoggerVideoLink3.Controls
             rate = newRate;
             paddX = newPaddX;
             paddY = newPaddY;
-            partsLayout.BackgroundImage = null;
         }
 
         /// <summary>
