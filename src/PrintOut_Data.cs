@@ -23,9 +23,16 @@ namespace GPSLoggerVideoLink3
         {
             public static readonly string[] columnNames = { "name", "no", "date", "datetime", "time", "speed", "distance", "sectorTime1", "sectorTime2", "sectorTime3" };
 
-            public Table1DataTable() : base("Table1")
+            public Table1DataTable() : this("Table1", columnNames)
             {
-                foreach (string name in columnNames)
+            }
+
+            /// <summary>
+            /// A table of string columns with these names, for the wider lap list.
+            /// </summary>
+            protected Table1DataTable(string tableName, string[] names) : base(tableName)
+            {
+                foreach (string name in names)
                 {
                     Columns.Add(name, typeof(string));
                 }

@@ -17,18 +17,14 @@ namespace GPSLoggerVideoLink3
         }
 
         /// <summary>
-        /// The table of lap rows; every column is a string.
+        /// The table of lap rows: the plain lap list's columns, seven more sectors and the marks.
         /// </summary>
-        public class TableHDataTable : DataTable
+        public class TableHDataTable : PrintOut_Data.Table1DataTable
         {
-            public static readonly string[] columnNames = { "name", "no", "date", "datetime", "time", "speed", "distance", "sectorTime1", "sectorTime2", "sectorTime3", "sectorTime4", "sectorTime5", "sectorTime6", "sectorTime7", "sectorTime8", "sectorTime9", "sectorTime10", "isBestLap", "isBestSpeed", "isBestSector1", "isBestSector2", "isBestSector3", "isBestSector4", "isBestSector5", "isBestSector6", "isBestSector7", "isBestSector8", "isBestSector9", "isBestSector10" };
+            public static readonly new string[] columnNames = { "name", "no", "date", "datetime", "time", "speed", "distance", "sectorTime1", "sectorTime2", "sectorTime3", "sectorTime4", "sectorTime5", "sectorTime6", "sectorTime7", "sectorTime8", "sectorTime9", "sectorTime10", "isBestLap", "isBestSpeed", "isBestSector1", "isBestSector2", "isBestSector3", "isBestSector4", "isBestSector5", "isBestSector6", "isBestSector7", "isBestSector8", "isBestSector9", "isBestSector10" };
 
-            public TableHDataTable() : base("TableH")
+            public TableHDataTable() : base("TableH", columnNames)
             {
-                foreach (string name in columnNames)
-                {
-                    Columns.Add(name, typeof(string));
-                }
             }
 
             protected override Type GetRowType()
@@ -42,62 +38,12 @@ namespace GPSLoggerVideoLink3
             }
         }
 
-        public class TableHRow : DataRow
+        public class TableHRow : PrintOut_Data.Table1Row
         {
             internal TableHRow(DataRowBuilder builder) : base(builder)
             {
             }
 
-            public string name
-            {
-                get { return (string)this["name"]; }
-                set { this["name"] = value; }
-            }
-            public string no
-            {
-                get { return (string)this["no"]; }
-                set { this["no"] = value; }
-            }
-            public string date
-            {
-                get { return (string)this["date"]; }
-                set { this["date"] = value; }
-            }
-            public string datetime
-            {
-                get { return (string)this["datetime"]; }
-                set { this["datetime"] = value; }
-            }
-            public string time
-            {
-                get { return (string)this["time"]; }
-                set { this["time"] = value; }
-            }
-            public string speed
-            {
-                get { return (string)this["speed"]; }
-                set { this["speed"] = value; }
-            }
-            public string distance
-            {
-                get { return (string)this["distance"]; }
-                set { this["distance"] = value; }
-            }
-            public string sectorTime1
-            {
-                get { return (string)this["sectorTime1"]; }
-                set { this["sectorTime1"] = value; }
-            }
-            public string sectorTime2
-            {
-                get { return (string)this["sectorTime2"]; }
-                set { this["sectorTime2"] = value; }
-            }
-            public string sectorTime3
-            {
-                get { return (string)this["sectorTime3"]; }
-                set { this["sectorTime3"] = value; }
-            }
             public string sectorTime4
             {
                 get { return (string)this["sectorTime4"]; }

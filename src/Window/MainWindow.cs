@@ -454,27 +454,35 @@ namespace GPSLoggerVideoLink3.Window
         }
 
         /// <summary>
-        /// The missing data that keeps the lap based parts from opening, or null.
+        /// Whether the lap based parts can open: log 1 split into laps and, when a video is
+        /// given, that video chosen. Otherwise it says what is missing.
         /// </summary>
-        private string getMissingLapData()
+        private bool checkLapData(VideoInfo video, string noVideoMessage)
         {
+            string missing = null;
             if (prjData.gpsTrajectory.Count == 0)
             {
-                return Resources.GPS_ErrorMsg_Check_NoData;
+                missing = Resources.GPS_ErrorMsg_Check_NoData;
             }
-            if (prjData.lapDataList.Count == 0)
+            else if (prjData.lapDataList.Count == 0)
             {
-                return Resources.GPS_ErrorMsg_Check_NoControlLine;
+                missing = Resources.GPS_ErrorMsg_Check_NoControlLine;
             }
-            return null;
+            else if (video != null && video.videoFilePath.Equals(""))
+            {
+                missing = noVideoMessage;
+            }
+            if (missing != null)
+            {
+                showMessage(missing);
+            }
+            return missing == null;
         }
 
         public GPSLapDataControlForm openLapList()
         {
-            string missing = getMissingLapData();
-            if (missing != null)
+            if (!checkLapData(null, null))
             {
-                showMessage(missing);
                 return null;
             }
             GPSLapDataControlForm form = new GPSLapDataControlForm(prjData, this);
@@ -484,10 +492,8 @@ namespace GPSLoggerVideoLink3.Window
 
         public GPSGraphWindow openGraph()
         {
-            string missing = getMissingLapData();
-            if (missing != null)
+            if (!checkLapData(null, null))
             {
-                showMessage(missing);
                 return null;
             }
             GPSGraphWindow window = new GPSGraphWindow();
@@ -500,14 +506,8 @@ namespace GPSLoggerVideoLink3.Window
 
         public GPSLayoutControlForm openLayout(bool isMain)
         {
-            string missing = getMissingLapData();
-            if (missing == null && (isMain ? prjData.videoInfo1 : prjData.videoInfo2).videoFilePath.Equals(""))
+            if (!checkLapData(isMain ? prjData.videoInfo1 : prjData.videoInfo2, isMain ? Resources.GPS_ErrorMsg_Check_NoVideo1 : Resources.GPS_ErrorMsg_Check_NoVideo2))
             {
-                missing = isMain ? Resources.GPS_ErrorMsg_Check_NoVideo1 : Resources.GPS_ErrorMsg_Check_NoVideo2;
-            }
-            if (missing != null)
-            {
-                showMessage(missing);
                 return null;
             }
             GPSLayoutControlForm form = new GPSLayoutControlForm(prjData, isMain);
@@ -521,14 +521,8 @@ namespace GPSLoggerVideoLink3.Window
         /// </summary>
         public BackgroundWorker createOverlay()
         {
-            string missing = getMissingLapData();
-            if (missing == null && prjData.videoInfo1.videoFilePath.Equals(""))
+            if (!checkLapData(prjData.videoInfo1, Resources.GPS_ErrorMsg_Check_NoVideo1))
             {
-                missing = Resources.GPS_ErrorMsg_Check_NoVideo1;
-            }
-            if (missing != null)
-            {
-                showMessage(missing);
                 return null;
             }
             BackgroundWorker worker = new BackgroundWorker();

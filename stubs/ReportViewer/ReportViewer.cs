@@ -18,8 +18,7 @@ namespace Microsoft.Reporting.WinForms
     /// </summary>
     public enum ProcessingMode
     {
-        Local,
-        Remote
+        Local
     }
 
     /// <summary>

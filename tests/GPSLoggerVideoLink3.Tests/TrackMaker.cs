@@ -33,7 +33,7 @@ namespace GPSLoggerVideoLink3.Tests
         /// <summary>
         /// The speed in m/s at an angle of the track.
         /// </summary>
-        public static double speedAt(double angle)
+        private static double speedAt(double angle)
         {
             return 22.0 - 6.0 * Math.Cos(2 * angle);
         }
