@@ -65,9 +65,9 @@ namespace GPSLoggerVideoLink3
             rptViewer.LocalReport.DataSources.Add(rptDataSource);
 
 
-            // The handler is added on every call to a viewer that is reused, so earlier
-            // subscriptions may still be attached and PrintTimes may run more than once per
-            // render.
+            // The viewer is reused, so the handler of an earlier print is taken off first and
+            // PrintTimes runs once per render.
+            rptViewer.RenderingComplete -= new RenderingCompleteEventHandler(PrintTimes);
             rptViewer.RenderingComplete += new RenderingCompleteEventHandler(PrintTimes);
             rptViewer.RefreshReport();
         }
@@ -117,6 +117,7 @@ namespace GPSLoggerVideoLink3
             rptViewer.LocalReport.DataSources.Add(rptDataSource);
 
 
+            rptViewer.RenderingComplete -= new RenderingCompleteEventHandler(PrintTimes);
             rptViewer.RenderingComplete += new RenderingCompleteEventHandler(PrintTimes);
             rptViewer.RefreshReport();
         }

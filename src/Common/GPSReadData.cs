@@ -347,7 +347,15 @@ namespace GPSLoggerVideoLink3.Common
                 if (data5[8].Equals(""))
                     continue;
 
-                double result = (double.Parse(data1[8]) + double.Parse(data2[8]) + double.Parse(data3[8]) + double.Parse(data4[8]) + double.Parse(data5[8])) / 5;
+                // The headings are averaged as turns from the middle row's heading, taken the
+                // short way, so a window across north stays near 0/360.
+                double center = double.Parse(data3[8]);
+                double turns = 0;
+                foreach (string[] window in new string[][] { data1, data2, data3, data4, data5 })
+                {
+                    turns += ((double.Parse(window[8]) - center) % 360 + 540) % 360 - 180;
+                }
+                double result = (center + turns / 5 + 360) % 360;
                 data3[8] = result.ToString();
             }
         }
@@ -593,16 +601,18 @@ namespace GPSLoggerVideoLink3.Common
                                     }
                                     else if (ts.TotalSeconds > 1)
                                     {
-                                        for (int j = 0; j < ts.TotalSeconds; j++)
+                                        // Each missing second after the last kept one is filled
+                                        // with copies of the last row, one per sub-second slot.
+                                        for (int j = 1; j < ts.TotalSeconds; j++)
                                         {
-                                            dt2.AddSeconds(1);
+                                            dt2 = dt3.AddSeconds(j);
                                             string date = dt2.ToString("ddMMyy");
                                             string time = dt2.ToString("HHmmss");
-                                            string[] tmpData = new string[17];
-                                            ((string[])causeData[causeData.Count - 1]).CopyTo(tmpData, 0);
-                                            tmpData[9] = date;
                                             for (int ii = 0; ii < dataRate.Length; ii++)
                                             {
+                                                string[] tmpData = new string[17];
+                                                ((string[])causeData[causeData.Count - 1]).CopyTo(tmpData, 0);
+                                                tmpData[9] = date;
                                                 tmpData[1] = time + dataRate[ii];
                                                 causeData.Add(tmpData);
                                             }

@@ -112,6 +112,15 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Single(table.Rows.Cast<System.Data.DataRow>(), r => (string)r["isBestSpeed"] == "Red");
             Assert.Single(table.Rows.Cast<System.Data.DataRow>(), r => (string)r["isBestSector2"] == "Red");
             Assert.All(table.Rows.Cast<System.Data.DataRow>(), r => Assert.Equal("Black", r["isBestSector3"]));
+
+            // The viewer is reused: each print opens one report window.
+            form.print(false);
+            Form[] reports = Application.OpenForms.Cast<Form>().Where(f => f.Text.EndsWith(".rdlc")).ToArray();
+            Assert.Equal(3, reports.Length);
+            foreach (Form report in reports)
+            {
+                report.Close();
+            }
             form.Close();
             window.Close();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using GPSLoggerVideoLink3.Common;
 using GPSLoggerVideoLink3.Data;
@@ -10,19 +11,45 @@ namespace GPSLoggerVideoLink3.Tests
     public class ReadDataTests
     {
         [Fact]
-        public void readNmeaData_readsEveryRowAtTheLoggersRate()
+        public void readNmeaData_fillsMissingSecondsInTimeOrderWithCopiesOfTheLastRow()
         {
-            string folder = TrackMaker.newFolder();
-            ProjectData prj = new ProjectData();
             Directory.CreateDirectory(GPSPath.temporaryDirPath);
-            ArrayList rows = GPSReadData.readNmeaData(TrackMaker.writeLog(folder, "a.txt", 10, 0), prj, true);
+            List<string> log = TrackMaker.nmeaRows(10, 0);
+            // Seconds 3, 4 and 5 are missing.
+            log.RemoveRange(15, 15);
+            string path = Path.Combine(TrackMaker.newFolder(), "gap.txt");
+            File.WriteAllLines(path, log);
+            ProjectData prj = new ProjectData();
+
+            ArrayList rows = GPSReadData.readNmeaData(path, prj, true);
 
             Assert.Equal(5, prj.gpsRate);
             Assert.Equal(50, rows.Count);
-            string[] third = (string[])rows[2];
-            Assert.EndsWith(".400", third[1]);
-            Assert.Equal(17, third.Length);
-            Assert.Equal("A", third[2]);
+            DateTime start = TimeZoneInfo.ConvertTimeFromUtc(new DateTime(2026, 12, 13, 12, 0, 0), TimeZoneInfo.Local);
+            for (int i = 0; i < rows.Count; i++)
+            {
+                Assert.Equal(start.AddMilliseconds(200 * i).ToString("HHmmss.fff"), ((string[])rows[i])[1]);
+            }
+            string[] lastBefore = (string[])rows[14];
+            for (int i = 15; i < 30; i++)
+            {
+                Assert.Equal(lastBefore[3], ((string[])rows[i])[3]);
+                Assert.Equal(lastBefore[5], ((string[])rows[i])[5]);
+            }
+            Assert.NotEqual(lastBefore[5], ((string[])rows[30])[5]);
+        }
+
+        [Fact]
+        public void readNmeaData_smoothedHeadingsAcrossNorthStayNearNorth()
+        {
+            // The made-up track is driven anticlockwise; at its east side (angle 0) it heads north.
+            ArrayList rows = GPSReadData.readNmeaData(TrackMaker.writeLog(TrackMaker.newFolder(), "north.txt", 3, -0.25), new ProjectData(), true);
+
+            for (int i = 1; i < rows.Count; i++)
+            {
+                double heading = double.Parse(((string[])rows[i])[8]);
+                Assert.True(heading < 25 || heading > 335, "row " + i + ": " + heading);
+            }
         }
 
         [Fact]
