@@ -230,7 +230,7 @@ namespace GPSLoggerVideoLink3.Controls
             int distanceSetting = isMain ? prjData.rectDistanceImageSetting : prjData.rectDistanceImageSetting2;
             loadTextPart(GPSPartsLayout.SP_DISTANCE, distanceSetting, distanceRect.Location,
                 new PointF(videoWidth / 2 - margneLR - lapImages[lapZoom].Width, (isMain ? videoHeight : videoWidth) / 5 + margneUD + distanceFont[pixelMode]),
-                isMain ? prjData.rectDistanceImageDispFlg : prjData.rectDistanceImageDispFlg2, (float)(distanceRect.Height * 0.6), distanceFont[pixelMode], GPSPartsLayout.ST_DISTANCE);
+                isMain ? prjData.rectDistanceImageDispFlg : prjData.rectDistanceImageDispFlg2, (int)(distanceRect.Height * 0.6), distanceFont[pixelMode], GPSPartsLayout.ST_DISTANCE);
 
             for (int i = 1; i < GPSPartsLayout.SP_COUNT; i++)
             {
@@ -302,6 +302,10 @@ namespace GPSLoggerVideoLink3.Controls
             RectangleF title = partsLayout.getPartsRectangle(GPSPartsLayout.SP_TITLE, r, px, py);
             RectangleF corner = partsLayout.getPartsRectangle(GPSPartsLayout.SP_CORNERSPEED, r, px, py);
             RectangleF sector = partsLayout.getPartsRectangle(GPSPartsLayout.SP_SECTORTIME, r, px, py);
+            // The overlay and loadLayout take the distance font as 0.6 of the saved height, cut to
+            // whole points, so the height is saved from the font size, half a point up.
+            RectangleF distance = partsLayout.getPartsRectangle(GPSPartsLayout.SP_DISTANCE, r, px, py);
+            distance.Height = (partsLayout.getPartsFontSize(GPSPartsLayout.SP_DISTANCE, r) + 0.5f) / 0.6f;
             if (isMain)
             {
                 prjData.rectCourseDiagramImage = partsLayout.getPartsRectangle(GPSPartsLayout.SP_COURSEDIAGRAM, r, px, py);
@@ -319,7 +323,7 @@ namespace GPSLoggerVideoLink3.Controls
                 prjData.rectLapTimeImageSetting = 1;
                 prjData.rectLapTimeImageDispFlg = partsLayout.getPartsDispFlag(GPSPartsLayout.SP_LAPTIME);
                 prjData.lapTimeZoom = partsLayout.getPartsZoom(GPSPartsLayout.SP_LAPTIME);
-                prjData.rectDistanceImage = partsLayout.getPartsRectangle(GPSPartsLayout.SP_DISTANCE, r, px, py);
+                prjData.rectDistanceImage = distance;
                 prjData.rectDistanceImageSetting = 1;
                 prjData.rectDistanceImageDispFlg = partsLayout.getPartsDispFlag(GPSPartsLayout.SP_DISTANCE);
                 prjData.rectGraph = partsLayout.getPartsRectangle(GPSPartsLayout.SP_GRAPH, r, px, py);
@@ -363,7 +367,7 @@ namespace GPSLoggerVideoLink3.Controls
                 prjData.rectLapTimeImageSetting2 = 1;
                 prjData.rectLapTimeImageDispFlg2 = partsLayout.getPartsDispFlag(GPSPartsLayout.SP_LAPTIME);
                 prjData.lapTimeZoom2 = partsLayout.getPartsZoom(GPSPartsLayout.SP_LAPTIME);
-                prjData.rectDistanceImage2 = partsLayout.getPartsRectangle(GPSPartsLayout.SP_DISTANCE, r, px, py);
+                prjData.rectDistanceImage2 = distance;
                 prjData.rectDistanceImageSetting2 = 1;
                 prjData.rectDistanceImageDispFlg2 = partsLayout.getPartsDispFlag(GPSPartsLayout.SP_DISTANCE);
                 prjData.rectGraph2 = partsLayout.getPartsRectangle(GPSPartsLayout.SP_GRAPH, r, px, py);

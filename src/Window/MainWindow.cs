@@ -556,6 +556,8 @@ namespace GPSLoggerVideoLink3.Window
             paths.Add(createTemporary.outputTemporaryFile(worker, true));
             if (!prjData.videoInfo2.videoFilePath.Equals("") && prjData.lapDataList2.Count > 0)
             {
+                // Video 2's sector gaps compare with log 2's own best lap.
+                createTemporary = new GPSCreateTemporary(prjData, new ArrayList(), new ArrayList(), GPSLapDataControlForm.getBestLap(prjData.lapDataList2, 0), maxLapLength, maxSpeed, lapLengthList);
                 paths.Add(createTemporary.outputTemporaryFile(worker, false));
             }
             return (string[])paths.ToArray(typeof(string));

@@ -107,6 +107,8 @@ namespace GPSLoggerVideoLink3.Tests
             ProjectData prj = projectWithVideo(1280, 720);
             GPSLayoutControlForm form = new GPSLayoutControlForm(prj, true);
             form.Show();
+            // The text parts take their size when painted.
+            Application.DoEvents();
             form.writeLayout();
 
             // 720 lines are pixel mode 2: the 240 square meter at the bottom left margin, the
@@ -116,6 +118,16 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Equal(new RectangleF(1280 - 300 - 64, 36 + 5, 300, 150), round(prj.rectLapTimeImage));
             Assert.Equal(2, prj.speedMeterZoom);
             Assert.Equal(new PointF(64 + 240 + 180 + 26 * 2, 720 - 36 - 26 * 4), new PointF((float)Math.Round(prj.posCornerSpeed.X), (float)Math.Round(prj.posCornerSpeed.Y)));
+            form.Close();
+
+            // Opened again and closed with OK unchanged, the distance part keeps its 20 pt font.
+            RectangleF distance = prj.rectDistanceImage;
+            form = new GPSLayoutControlForm(prj, true);
+            form.Show();
+            Application.DoEvents();
+            Assert.Equal(20, form.partsLayout.getPartsFontSize(GPSPartsLayout.SP_DISTANCE, (float)form.rate), 3);
+            form.writeLayout();
+            Assert.Equal(distance, prj.rectDistanceImage);
             form.Close();
         }
 

@@ -58,6 +58,9 @@ namespace GPSLoggerVideoLink3.Tests
         {
             MainWindow window = projectWithVideos();
             window.prjData.posSectorTimeSetting = 1;
+            window.prjData.posSectorTimeSetting2 = 1;
+            // Log 2 speeds up lap by lap: its best lap is its last, lap 3.
+            window.openGpsLog(TrackMaker.writeLog(TrackMaker.newFolder(), "log2.txt", 100, -0.5, 1, 0.2), false);
 
             BackgroundWorker worker = window.createOverlay();
             while (worker.IsBusy || !window.statusLabel.Text.StartsWith(Resources.GPS_MainWnd_Message_StartCreateMovie))
@@ -108,6 +111,10 @@ namespace GPSLoggerVideoLink3.Tests
             string sectorStart = ((int)(float.Parse(((string[])prj.sectorDataList[0])[11], CultureInfo.InvariantCulture) / 5 * 30)).ToString();
             Assert.Contains(", " + sectorStart + ", ", script.Split('\n').First(line => line.Contains("Best Lap Sector")));
             Assert.True(File.Exists(GPSPath.temporaryDirPath + "linkinfo_sub.tmp"));
+            Assert.Equal(3, prj.lapDataList2.Count);
+            string bestSector = ((string[])prj.sectorDataList2[2])[0];
+            string subLine = read("linkinfo_sub.avs").Split('\n').First(line => line.Contains("Best Lap Sector"));
+            Assert.Contains("Best Lap Sector   3  " + bestSector.Substring(bestSector.IndexOf(':') + 1).PadLeft(9), subLine);
             window.Close();
         }
 

@@ -39,16 +39,17 @@ namespace GPSLoggerVideoLink3.Tests
         }
 
         /// <summary>
-        /// NMEA rows of 12 fields (hhmmss times, 5 a second) starting at startAngle (radians).
+        /// NMEA rows of 12 fields (hhmmss times, 5 a second) starting at startAngle (radians);
+        /// the speed grows evenly by speedGain of itself from the first row to the last.
         /// </summary>
-        public static List<string> nmeaRows(int seconds, double startAngle, bool fractionTimes = false, double speedFactor = 1)
+        public static List<string> nmeaRows(int seconds, double startAngle, bool fractionTimes = false, double speedFactor = 1, double speedGain = 0)
         {
             List<string> rows = new List<string>();
             double angle = startAngle;
             DateTime time = new DateTime(2026, 12, 13, 12, 0, 0);
             for (int i = 0; i < seconds * 5; i++)
             {
-                double speed = speedAt(angle) * speedFactor;
+                double speed = speedAt(angle) * speedFactor * (1 + speedGain * i / (seconds * 5));
                 double lat = CENTRE_LAT + RADIUS * Math.Sin(angle) / METRES_A_DEGREE;
                 double lon = CENTRE_LON + RADIUS * Math.Cos(angle) / (METRES_A_DEGREE * Math.Cos(CENTRE_LAT * Math.PI / 180));
                 string clock = fractionTimes ? time.ToString("HHmmss.fff") : time.ToString("HHmmss");
@@ -67,10 +68,10 @@ namespace GPSLoggerVideoLink3.Tests
             return whole.ToString(new string('0', digits)) + minutes.ToString("00.000000", CultureInfo.InvariantCulture);
         }
 
-        public static string writeLog(string folder, string name, int seconds, double startAngle, double speedFactor = 1)
+        public static string writeLog(string folder, string name, int seconds, double startAngle, double speedFactor = 1, double speedGain = 0)
         {
             string path = Path.Combine(folder, name);
-            File.WriteAllLines(path, nmeaRows(seconds, startAngle, false, speedFactor));
+            File.WriteAllLines(path, nmeaRows(seconds, startAngle, false, speedFactor, speedGain));
             return path;
         }
 
