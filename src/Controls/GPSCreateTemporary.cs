@@ -568,7 +568,7 @@ namespace GPSLoggerVideoLink3.Controls
 				}
 			}
 
-			img.existsFormationLAP = (prjData.isExistsFormationLap) ? 0 : 1;// チェックオフされていたら+1する
+			img.existsFormationLAP = ((isMain) ? prjData.isExistsFormationLap : prjData.isExistsFormationLap2) ? 0 : 1;// チェックオフされていたら+1する
 			// The end frame is only set when an end lap was found. It adds 5 seconds plus the
 			// before and after timings in frames. For example, at 30 fps with offset 2 and after 3
 			// it is frameSpan + 300.

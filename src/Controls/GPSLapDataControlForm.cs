@@ -21,6 +21,11 @@ namespace GPSLoggerVideoLink3.Controls
         public DataGridView gridMain;
         public DataGridView gridSub;
         public ComboBox startSectorBox = new ComboBox();
+        /// <summary>
+        /// Ticked, the first lap of log 1 (log 2) is the formation lap, numbered 0.
+        /// </summary>
+        public CheckBox startLapBoxMain = new CheckBox();
+        public CheckBox startLapBoxSub = new CheckBox();
         internal GPSPrintOut printOut = new GPSPrintOut();
         public Label messageLabel = new Label();
 
@@ -43,16 +48,16 @@ namespace GPSLoggerVideoLink3.Controls
             fillStartSector();
             startSectorBox.SelectedIndexChanged += startSectorBox_SelectedIndexChanged;
             commands.Controls.Add(startSectorBox);
-            addButton(commands, Resources.GPS_FileMenuFile_Print, (s, e) => print(false));
-            addButton(commands, Resources.GPS_Report_Title, (s, e) => print(true));
+            addButton(commands, Resources.GPS_FileMenuFile_Print, new EventHandler(printButton_Click));
+            addButton(commands, Resources.GPS_Report_Title, new EventHandler(printTenButton_Click));
             messageLabel.AutoSize = true;
             commands.Controls.Add(messageLabel);
 
             SplitContainer grids = new SplitContainer();
             grids.Dock = DockStyle.Fill;
             grids.Orientation = Orientation.Horizontal;
-            gridMain = createGrid(grids.Panel1, Resources.GPS_LapList_Label_Main, true);
-            gridSub = createGrid(grids.Panel2, Resources.GPS_LapList_Label_Sub, false);
+            gridMain = createGrid(grids.Panel1, Resources.GPS_LapList_Label_Main, true, startLapBoxMain);
+            gridSub = createGrid(grids.Panel2, Resources.GPS_LapList_Label_Sub, false, startLapBoxSub);
             grids.Panel2Collapsed = prjData.lapDataList2.Count == 0;
             Controls.Add(grids);
             Controls.Add(commands);
@@ -65,6 +70,16 @@ namespace GPSLoggerVideoLink3.Controls
             button.AutoSize = true;
             button.Click += handler;
             parent.Controls.Add(button);
+        }
+
+        private void printButton_Click(object sender, EventArgs e)
+        {
+            print(false);
+        }
+
+        private void printTenButton_Click(object sender, EventArgs e)
+        {
+            print(true);
         }
 
         /// <summary>
@@ -120,7 +135,7 @@ namespace GPSLoggerVideoLink3.Controls
             return rows;
         }
 
-        private DataGridView createGrid(Control parent, string title, bool isMain)
+        private DataGridView createGrid(Control parent, string title, bool isMain, CheckBox startLapBox)
         {
             Label label = new Label();
             label.Text = title;
@@ -157,11 +172,54 @@ namespace GPSLoggerVideoLink3.Controls
                 grid.Rows.Add(values);
             }
             markBest(grid, rows);
-            grid.CurrentCellDirtyStateChanged += (s, e) => grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
-            grid.CellValueChanged += (s, e) => writeFlag(isMain, e.RowIndex, e.ColumnIndex, grid);
+            grid.CellContentClick += new DataGridViewCellEventHandler(grid_CellContentClick);
+            grid.CellValueChanged += new DataGridViewCellEventHandler(grid_CellValueChanged);
+            startLapBox.Text = Resources.GPS_LapList_Checkbox_StartLap;
+            startLapBox.Dock = DockStyle.Top;
+            startLapBox.Checked = isMain ? prjData.isExistsFormationLap : prjData.isExistsFormationLap2;
+            startLapBox.Tag = grid;
+            startLapBox.CheckedChanged += new EventHandler(startLapBox_CheckedChanged);
             parent.Controls.Add(grid);
+            parent.Controls.Add(startLapBox);
             parent.Controls.Add(label);
             return grid;
+        }
+
+        /// <summary>
+        /// A click on a flag's check box is committed at once, so that CellValueChanged writes
+        /// it back on the click.
+        /// </summary>
+        private void grid_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            ((DataGridView)sender).CommitEdit(DataGridViewDataErrorContexts.Commit);
+        }
+
+        private void grid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            writeFlag(sender == gridMain, e.RowIndex, e.ColumnIndex, (DataGridView)sender);
+        }
+
+        /// <summary>
+        /// Keeps the log's formation lap flag and numbers its laps again.
+        /// </summary>
+        private void startLapBox_CheckedChanged(object sender, EventArgs e)
+        {
+            CheckBox startLapBox = (CheckBox)sender;
+            DataGridView grid = (DataGridView)startLapBox.Tag;
+            bool isMain = (startLapBox == startLapBoxMain);
+            if (isMain)
+            {
+                prjData.isExistsFormationLap = startLapBox.Checked;
+            }
+            else
+            {
+                prjData.isExistsFormationLap2 = startLapBox.Checked;
+            }
+            ArrayList rows = getLapListRows(isMain);
+            for (int i = 0; i < rows.Count; i++)
+            {
+                grid.Rows[i].Cells[3].Value = ((string[])rows[i])[3];
+            }
         }
 
         /// <summary>

@@ -206,8 +206,9 @@ namespace GPSLoggerVideoLink3.Window
 			// There is one item per sector line plus one. Only eleven names exist, so at most ten
 			// sector lines can be shown.
 			setStartSecotr(prjData.sectorLineInfo.Count + 1);
-			// This overrides the project's start sector with the main window's. The change handler
-			// returns early until a lap is loaded.
+			// This overrides the project's start sector with the main window's. The window is shown
+			// first, so a lap is loaded and the change handler moves the play position to the
+			// sector.
 			comboBox1.SelectedIndex = mainWindow.startSector;
 		}
 
@@ -523,9 +524,10 @@ namespace GPSLoggerVideoLink3.Window
 			gpsGraphGSensorCtrl1.darwLine(num, num2);
 			gpsGraphTrackCtrl1.drawGpsMapData(num, num2);
 			dispInfo(num, num2);
-			// The end of the lap is judged on PlayPoint, which grows by PlayStep per tick, not on
-			// the time-based num. Playback runs until both trajectories are passed.
-			PlayPoint += PlayStep;
+			// PlayPoint follows the time-based num that is shown, so the end of the lap and the
+			// rebase on pause, resume or a speed change use the position shown. Playback runs
+			// until both trajectories are passed.
+			PlayPoint = num;
 			if (PlayPoint <= selgpsTrajectory.Count || PlayPoint <= selgpsTrajectory2.Count)
 			{
 				return;

@@ -499,8 +499,8 @@ namespace GPSLoggerVideoLink3.Window
             GPSGraphWindow window = new GPSGraphWindow();
             window.prjData = prjData;
             window.mainWnd = this;
-            window.initWindow();
             window.Show();
+            window.initWindow();
             return window;
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using GPSLoggerVideoLink3.Controls;
 using GPSLoggerVideoLink3.Window;
@@ -82,40 +82,39 @@ namespace GPSLoggerVideoLink3.Tests
         }
 
         /// <summary>
-        /// Plays for a second at the given speed button, letting the dispatcher run as the
-        /// program's start does; the sample the views show then.
+        /// Plays at the given speed button for the given time, then runs the timer's tick as the
+        /// dispatcher does and pauses; the sample the views show then.
         /// </summary>
-        private static int playOneSecond(GPSGraphWindow graph, string speedButton)
+        private static int play(GPSGraphWindow graph, string speedButton, int milliseconds)
         {
             Reach.field<RadioButton>(graph, speedButton).Checked = true;
             Reach.call(graph, "button2_Click", null, EventArgs.Empty);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 1000)
-            {
-                Program.pumpDispatcher();
-                Application.DoEvents();
-            }
+            Thread.Sleep(milliseconds);
+            Reach.call(graph, "TickTimer", null, EventArgs.Empty);
             Reach.call(graph, "button2_Click", null, EventArgs.Empty);
             return Reach.field<GPSGraphTrackCtrl>(graph, "gpsGraphTrackCtrl1").markPoint;
         }
 
         [Fact]
-        public void playback_ticksAtTheChosenSpeedAndGoesOnWithTheNextLap()
+        public void playback_ticksAtTheChosenSpeedResumesWhereItPausedAndPlaysTheLapToItsEnd()
         {
             MainWindow window = TrackMaker.splitWindow(TrackMaker.newFolder(), false);
             GPSGraphWindow graph = window.openGraph();
 
-            int atOne = playOneSecond(graph, "radioButton2");
-            graph.noticePosition2graph(0);
-            int atTwo = playOneSecond(graph, "radioButton3");
-            // 5 samples a second at x1, 10 at x2.
-            Assert.InRange(atOne, 3, 7);
-            Assert.InRange(atTwo, 8, 12);
+            // 5 samples a second at x1, 10 at x2; a pause keeps the position shown.
+            int atOne = play(graph, "radioButton2", 1000);
+            Assert.InRange(atOne, 5, 7);
+            Assert.Equal(atOne, graph.PlayPoint);
+            int atTwo = play(graph, "radioButton3", 1000);
+            Assert.InRange(atTwo, atOne + 10, atOne + 12);
 
-            graph.PlayPoint = graph.selgpsTrajectory.Count;
-            Reach.call(graph, "TickTimer", null, EventArgs.Empty);
+            // Six samples before the lap's end, the next lap comes once the position shown is
+            // past the end: after 1.4 s at x1.
+            graph.noticePosition2graph(graph.selgpsTrajectory.Count - 6);
+            play(graph, "radioButton2", 800);
+            Assert.Equal(0, graph.currentLap);
+            play(graph, "radioButton2", 800);
             Assert.Equal(1, graph.currentLap);
-            Reach.call(graph, "button2_Click", null, EventArgs.Empty);
             graph.Close();
             window.Close();
         }

@@ -44,11 +44,23 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Equal(-1, GPSLapDataControlForm.getBestLap(new ArrayList(), 0));
         }
 
+        /// <summary>
+        /// Clicks a cell of a grid as the mouse does.
+        /// </summary>
+        private static void click(DataGridView grid, int row, int column)
+        {
+            Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
+            MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+            Reach.call(grid, "OnMouseDown", mouse);
+            Reach.call(grid, "OnMouseUp", mouse);
+            Reach.call(grid, "OnClick", mouse);
+            Reach.call(grid, "OnMouseClick", mouse);
+        }
+
         [Fact]
         public void lapList_showsTheLapsMarksTheBestAndWritesTheFlagsBack()
         {
             MainWindow window = TrackMaker.splitWindow(TrackMaker.newFolder());
-            window.prjData.isExistsFormationLap = false;
             GPSLapDataControlForm form = window.openLapList();
 
             ArrayList rows = form.getLapListRows(true);
@@ -61,22 +73,34 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Equal(GPSAnalyze.NO_SECTOR, first[11]);
             Assert.Equal(3, form.gridMain.Rows.Count);
             Assert.Equal(3, form.gridSub.Rows.Count);
-            int best = GPSLapDataControlForm.getBestLap(rows, 0);
+            string[][] shown = rows.Cast<string[]>().ToArray();
+            int best = Array.FindIndex(shown, r => r[6] == shown.Min(o => o[6]));
+            int fastest = Array.FindIndex(shown, r => double.Parse(r[7]) == shown.Max(o => double.Parse(o[7])));
             Assert.Equal(Color.LightPink, form.gridMain.Rows[best].Cells[6].Style.BackColor);
-            Assert.Equal(Color.Red, form.gridMain.Rows[GPSLapDataControlForm.getBestLap(rows, -1)].Cells[7].Style.ForeColor);
+            Assert.Equal(Color.Red, form.gridMain.Rows[fastest].Cells[7].Style.ForeColor);
 
-            form.gridMain.Rows[0].Cells[0].Value = false;
-            form.gridSub.Rows[1].Cells[1].Value = true;
+            // A click on a flag is written at once.
+            click(form.gridMain, 0, 0);
             Assert.Equal(new[] { "False", "False" }, (string[])window.prjData.lapDataOutputList[0]);
+            click(form.gridSub, 1, 1);
             Assert.Equal(new[] { "True", "True" }, (string[])window.prjData.lapDataOutputList2[1]);
 
-            // The graph window now opens on the first lap still output.
+            // Ticked, log 1's first lap is the formation lap, numbered 0.
+            form.startLapBoxMain.Checked = true;
+            Assert.Equal("0", form.gridMain.Rows[0].Cells[3].Value);
+            Assert.Equal("1", ((string[])form.getLapListRows(true)[1])[3]);
+            Assert.Equal("1", form.gridSub.Rows[0].Cells[3].Value);
+
+            // The graph window now opens on the first lap still output, at the start sector.
             form.startSectorBox.SelectedIndex = 1;
             Assert.Equal(1, window.startSector);
             Assert.Equal(1, window.prjData.startSector);
             GPSGraphWindow graph = window.openGraph();
             Assert.Equal(1, graph.currentLap);
             Assert.Equal(1, ((ComboBox)graph.Controls.Find("comboBox1", true).First()).SelectedIndex);
+            Assert.Equal(int.Parse(((string[])window.prjData.sectorDataList[1])[33]), graph.PlayPoint);
+            Assert.Equal("LAP:1", Reach.field<Label>(graph, "label5").Text);
+            Assert.Equal("LAP:1", Reach.field<Label>(graph, "label6").Text);
             graph.Close();
             form.Close();
             window.Close();

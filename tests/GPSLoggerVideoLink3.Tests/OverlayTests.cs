@@ -126,6 +126,8 @@ namespace GPSLoggerVideoLink3.Tests
             prj.startSector = 1;
             prj.posCornerSpeedSetting = 1;
             prj.posCornerSpeedDispFlg = false;
+            // Log 2's first lap is its formation lap; log 1 has none.
+            window.openLapList().startLapBoxSub.Checked = true;
 
             write(window);
 
@@ -133,6 +135,8 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.StartsWith("Trim(" + toSector * 6 + ",", read("linkinfo_main_sub1.avs").Split('\n').Last(line => line.StartsWith("Trim")));
             Assert.DoesNotContain("Top Speed", read("linkinfo_main.avs"));
             Assert.Equal(toSector, readTemporary("linkinfo_main.tmp").offsetSectorPointer);
+            Assert.Equal(1, readTemporary("linkinfo_main.tmp").existsFormationLAP);
+            Assert.Equal(0, readTemporary("linkinfo_sub.tmp").existsFormationLAP);
             window.Close();
         }
 
