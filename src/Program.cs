@@ -28,8 +28,13 @@ namespace GPSLoggerVideoLink3
         {
             Timer pump = new Timer();
             pump.Interval = 10;
-            pump.Tick += (sender, e) => pumpDispatcher();
+            pump.Tick += new EventHandler(pump_Tick);
             pump.Start();
+        }
+
+        private static void pump_Tick(object sender, EventArgs e)
+        {
+            pumpDispatcher();
         }
 
         /// <summary>

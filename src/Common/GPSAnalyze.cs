@@ -7,7 +7,9 @@ namespace GPSLoggerVideoLink3.Common
 {
     /// <summary>
     /// Coordinate conversions between NMEA text and degrees, and the split of a log into laps
-    /// and sectors at the control and sector lines. Row layouts are in FORMATS.md.
+    /// and sectors at the control and sector lines. A lap row holds the data name (2), lap
+    /// number (3), date (4), start time (5), lap time (6), max speed in km/h (7), distance in km
+    /// (8) and the lap's first and last sample (9, 10).
     /// </summary>
     public class GPSAnalyze
     {

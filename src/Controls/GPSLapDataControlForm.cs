@@ -83,8 +83,8 @@ namespace GPSLoggerVideoLink3.Controls
         }
 
         /// <summary>
-        /// One item a sector as GPSGraphWindow.setStartSecotr fills its own, the default item
-        /// when there are no sector lines.
+        /// One item for each sector, as GPSGraphWindow.setStartSecotr fills its own box, or the
+        /// default item when there are no sector lines.
         /// </summary>
         private void fillStartSector()
         {
@@ -107,7 +107,9 @@ namespace GPSLoggerVideoLink3.Controls
         }
 
         /// <summary>
-        /// The lap list rows of log 1 (isMain) or log 2, laid out as in FORMATS.md.
+        /// The lap list rows of log 1 (isMain) or log 2: output and compare flags (0, 1), the lap
+        /// row's columns 2 to 8 with the lap number as shown (3), and sector times 1 to 10 (9 to
+        /// 18), NO_SECTOR where the lap has no such sector.
         /// </summary>
         public ArrayList getLapListRows(bool isMain)
         {
@@ -284,7 +286,7 @@ namespace GPSLoggerVideoLink3.Controls
         }
 
         /// <summary>
-        /// The row with the best value of a lap list (rows laid out as in FORMATS.md): mode 0 the
+        /// The row with the best value of a lap list (rows as getLapListRows gives): mode 0 the
         /// smallest lap time (column 6), -1 the largest max speed (7), 10 to 19 the smallest time
         /// in column mode - 1. Rows without a value are passed over, the first of equal rows
         /// wins, and -1 means no row has a value.

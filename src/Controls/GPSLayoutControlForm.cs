@@ -60,40 +60,87 @@ namespace GPSLoggerVideoLink3.Controls
             addCheckBox(settings, mirrorCheckBox, Resources.GPS_EditLayout_CheckBox_SubFrameMirror, isMain ? prjData.rectSubCameraImageMirrorDispFlg : prjData.rectSubCameraImageMirrorDispFlg2);
             addCheckBox(settings, changeMainCheckBox, Resources.GPS_EditLayout_CheckBox_SubMainChange, isMain ? prjData.rectSubCameraImageChangeMainFlg : prjData.rectSubCameraImageChangeMainFlg2);
             addCheckBox(settings, imageFixedCheckBox, Resources.GPS_EditLayout_ChecjBox_ImageScaleFixed, prjData.isFixedSizeImage);
-            imageFixedCheckBox.CheckedChanged += (s, e) => partsLayout.setImageFixed(imageFixedCheckBox.Checked, rate);
+            imageFixedCheckBox.CheckedChanged += new EventHandler(imageFixedCheckBox_CheckedChanged);
             Label titleLabel = new Label();
             titleLabel.Text = Resources.GPS_EditLayout_VideoTitle;
             settings.Controls.Add(titleLabel);
             titleTextBox.Multiline = true;
             titleTextBox.Size = new Size(190, 80);
-            titleTextBox.TextChanged += (s, e) => { partsLayout.setInformationString(GPSPartsLayout.SP_TITLE, getTitleLines()); partsLayout.Refresh(); };
+            titleTextBox.TextChanged += new EventHandler(titleTextBox_TextChanged);
             settings.Controls.Add(titleTextBox);
-            addButton(settings, Resources.GPS_FileReference_Button, (s, e) => chooseTitleImage());
-            addButton(settings, Resources.GPS_EditLayout_Button_OK, (s, e) => { writeLayout(); Close(); });
-            addButton(settings, Resources.GPS_EditLayout_Button_Cancel, (s, e) => Close());
+            addButton(settings, Resources.GPS_FileReference_Button, new EventHandler(imageButton_Click));
+            addButton(settings, Resources.GPS_EditLayout_Button_OK, new EventHandler(okButton_Click));
+            addButton(settings, Resources.GPS_EditLayout_Button_Cancel, new EventHandler(cancelButton_Click));
 
             partsLayout.Dock = DockStyle.Fill;
             partsLayout.BackColor = Color.DimGray;
-            partsLayout.Paint += (s, e) =>
-            {
-                // The video frame, then the parts over it.
-                e.Graphics.FillRectangle(Brushes.Black, (float)paddX, (float)paddY, (float)(videoWidth * rate), (float)(videoHeight * rate));
-                partsLayout.repaintParts(e.Graphics);
-            };
+            partsLayout.Paint += new PaintEventHandler(partsLayout_Paint);
             Controls.Add(partsLayout);
             Controls.Add(settings);
             loadLayout();
             titleTextBox.Text = string.Join(Environment.NewLine, getTitleStrings());
             layoutFrame();
-            partsLayout.Resize += (s, e) => layoutFrame();
+            partsLayout.Resize += new EventHandler(partsLayout_Resize);
+        }
+
+        private void imageFixedCheckBox_CheckedChanged(object sender, EventArgs e)
+        {
+            partsLayout.setImageFixed(imageFixedCheckBox.Checked, rate);
+        }
+
+        private void titleTextBox_TextChanged(object sender, EventArgs e)
+        {
+            partsLayout.setInformationString(GPSPartsLayout.SP_TITLE, getTitleLines());
+            partsLayout.Refresh();
+        }
+
+        private void imageButton_Click(object sender, EventArgs e)
+        {
+            chooseTitleImage();
+        }
+
+        private void okButton_Click(object sender, EventArgs e)
+        {
+            writeLayout();
+            Close();
+        }
+
+        private void cancelButton_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        /// <summary>
+        /// The video frame, then the parts over it.
+        /// </summary>
+        private void partsLayout_Paint(object sender, PaintEventArgs e)
+        {
+            e.Graphics.FillRectangle(Brushes.Black, (float)paddX, (float)paddY, (float)(videoWidth * rate), (float)(videoHeight * rate));
+            partsLayout.repaintParts(e.Graphics);
+        }
+
+        private void partsLayout_Resize(object sender, EventArgs e)
+        {
+            layoutFrame();
         }
 
         private void addPartCheckBox(Control parent, int partsKind, string text)
         {
             CheckBox checkBox = new CheckBox();
             partCheckBoxes[partsKind] = checkBox;
-            checkBox.CheckedChanged += (s, e) => { partsLayout.setDispFlg(partsKind, checkBox.Checked); partsLayout.Refresh(); };
+            checkBox.Tag = partsKind;
+            checkBox.CheckedChanged += new EventHandler(partCheckBox_CheckedChanged);
             addCheckBox(parent, checkBox, text, false);
+        }
+
+        /// <summary>
+        /// Shows or hides the part whose kind the check box holds in its Tag.
+        /// </summary>
+        private void partCheckBox_CheckedChanged(object sender, EventArgs e)
+        {
+            CheckBox checkBox = (CheckBox)sender;
+            partsLayout.setDispFlg((int)checkBox.Tag, checkBox.Checked);
+            partsLayout.Refresh();
         }
 
         private void addCheckBox(Control parent, CheckBox checkBox, string text, bool isChecked)

@@ -11,7 +11,8 @@ namespace GPSLoggerVideoLink3.Data
     /// </summary>
     public class ProjectData
     {
-        // GPS logs, laps and sectors (row layouts in FORMATS.md)
+        // GPS logs, laps and sectors: ArrayLists of string[] rows (a sample, a lap, the output
+        // and compare flags of a lap, the sector times of a lap)
         public ArrayList gpsTrajectory = new ArrayList();
         public ArrayList gpsTrajectory2 = new ArrayList();
         public ArrayList lapDataList = new ArrayList();

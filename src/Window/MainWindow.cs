@@ -51,26 +51,26 @@ namespace GPSLoggerVideoLink3.Window
             commandPanel.Dock = DockStyle.Left;
             commandPanel.Width = 150;
             commandPanel.FlowDirection = FlowDirection.TopDown;
-            addCommand(Resources.GPS_SelectGPSLogger_Label1, (s, e) => chooseGpsLog(true));
-            addCommand(Resources.GPS_SelectGPSLogger_Label2, (s, e) => chooseGpsLog(false));
-            addCommand(Resources.GPS_SelectCourse_Label1, (s, e) => chooseCourse());
-            addCommand(Resources.GPS_SelectVideo_Label1, (s, e) => chooseVideo(prjData.videoInfo1));
-            addCommand(Resources.GPS_SelectVideo_GroupBox_Sub + " 1", (s, e) => chooseVideo(prjData.videoInfo1_sub));
-            addCommand(Resources.GPS_SelectVideo_Label2, (s, e) => chooseVideo(prjData.videoInfo2));
-            addCommand(Resources.GPS_SelectVideo_GroupBox_Sub + " 2", (s, e) => chooseVideo(prjData.videoInfo2_sub));
-            addCommand(Resources.GPS_MainWnd_Button_ControlLine, (s, e) => clearLines());
-            addCommand(Resources.GPS_LapList_GroupBox1, (s, e) => openLapList());
-            addCommand(Resources.GPS_MainWnd_Button_Graph, (s, e) => openGraph());
-            addCommand(Resources.GPS_MainWnd_Button_LayoutMain, (s, e) => openLayout(true));
-            addCommand(Resources.GPS_MainWnd_Button_LayoutSub, (s, e) => openLayout(false));
-            addCommand(Resources.GPS_MainWnd_Button_Create, (s, e) => createOverlay());
+            addCommand(Resources.GPS_SelectGPSLogger_Label1, new EventHandler(gpsLog1Button_Click));
+            addCommand(Resources.GPS_SelectGPSLogger_Label2, new EventHandler(gpsLog2Button_Click));
+            addCommand(Resources.GPS_SelectCourse_Label1, new EventHandler(courseButton_Click));
+            addCommand(Resources.GPS_SelectVideo_Label1, new EventHandler(video1Button_Click));
+            addCommand(Resources.GPS_SelectVideo_GroupBox_Sub + " 1", new EventHandler(subVideo1Button_Click));
+            addCommand(Resources.GPS_SelectVideo_Label2, new EventHandler(video2Button_Click));
+            addCommand(Resources.GPS_SelectVideo_GroupBox_Sub + " 2", new EventHandler(subVideo2Button_Click));
+            addCommand(Resources.GPS_MainWnd_Button_ControlLine, new EventHandler(clearLinesButton_Click));
+            addCommand(Resources.GPS_LapList_GroupBox1, new EventHandler(lapListButton_Click));
+            addCommand(Resources.GPS_MainWnd_Button_Graph, new EventHandler(graphButton_Click));
+            addCommand(Resources.GPS_MainWnd_Button_LayoutMain, new EventHandler(layout1Button_Click));
+            addCommand(Resources.GPS_MainWnd_Button_LayoutSub, new EventHandler(layout2Button_Click));
+            addCommand(Resources.GPS_MainWnd_Button_Create, new EventHandler(createButton_Click));
 
             statusLabel.Dock = DockStyle.Bottom;
             statusLabel.Height = 40;
             map.Dock = DockStyle.Fill;
             map.BackColor = Color.White;
             map.MouseClick += map_MouseClick;
-            map.SizeChanged += (s, e) => redrawMap();
+            map.SizeChanged += new EventHandler(map_SizeChanged);
             Controls.Add(map);
             Controls.Add(commandPanel);
             Controls.Add(statusLabel);
@@ -86,6 +86,76 @@ namespace GPSLoggerVideoLink3.Window
             button.Width = 140;
             button.Click += handler;
             commandPanel.Controls.Add(button);
+        }
+
+        private void gpsLog1Button_Click(object sender, EventArgs e)
+        {
+            chooseGpsLog(true);
+        }
+
+        private void gpsLog2Button_Click(object sender, EventArgs e)
+        {
+            chooseGpsLog(false);
+        }
+
+        private void courseButton_Click(object sender, EventArgs e)
+        {
+            chooseCourse();
+        }
+
+        private void video1Button_Click(object sender, EventArgs e)
+        {
+            chooseVideo(prjData.videoInfo1);
+        }
+
+        private void subVideo1Button_Click(object sender, EventArgs e)
+        {
+            chooseVideo(prjData.videoInfo1_sub);
+        }
+
+        private void video2Button_Click(object sender, EventArgs e)
+        {
+            chooseVideo(prjData.videoInfo2);
+        }
+
+        private void subVideo2Button_Click(object sender, EventArgs e)
+        {
+            chooseVideo(prjData.videoInfo2_sub);
+        }
+
+        private void clearLinesButton_Click(object sender, EventArgs e)
+        {
+            clearLines();
+        }
+
+        private void lapListButton_Click(object sender, EventArgs e)
+        {
+            openLapList();
+        }
+
+        private void graphButton_Click(object sender, EventArgs e)
+        {
+            openGraph();
+        }
+
+        private void layout1Button_Click(object sender, EventArgs e)
+        {
+            openLayout(true);
+        }
+
+        private void layout2Button_Click(object sender, EventArgs e)
+        {
+            openLayout(false);
+        }
+
+        private void createButton_Click(object sender, EventArgs e)
+        {
+            createOverlay();
+        }
+
+        private void map_SizeChanged(object sender, EventArgs e)
+        {
+            redrawMap();
         }
 
         /// <summary>
@@ -527,11 +597,29 @@ namespace GPSLoggerVideoLink3.Window
             }
             BackgroundWorker worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
-            worker.DoWork += (s, e) => e.Result = writeOverlay(worker);
-            worker.ProgressChanged += (s, e) => showMessage(Resources.GPS_Common_Message_Progress + " " + e.ProgressPercentage + "%");
-            worker.RunWorkerCompleted += (s, e) => showMessage((e.Error != null) ? Resources.GPS_ErrorMsg_OutputTemporaryFile + " " + e.Error.Message : Resources.GPS_MainWnd_Message_StartCreateMovie + " " + string.Join(", ", (string[])e.Result));
+            worker.DoWork += new DoWorkEventHandler(worker_DoWork);
+            worker.ProgressChanged += new ProgressChangedEventHandler(worker_ProgressChanged);
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             worker.RunWorkerAsync();
             return worker;
+        }
+
+        private void worker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            e.Result = writeOverlay((BackgroundWorker)sender);
+        }
+
+        private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            showMessage(Resources.GPS_Common_Message_Progress + " " + e.ProgressPercentage + "%");
+        }
+
+        /// <summary>
+        /// Shows the scripts' paths, or the error that stopped the overlay.
+        /// </summary>
+        private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            showMessage((e.Error != null) ? Resources.GPS_ErrorMsg_OutputTemporaryFile + " " + e.Error.Message : Resources.GPS_MainWnd_Message_StartCreateMovie + " " + string.Join(", ", (string[])e.Result));
         }
 
         /// <summary>

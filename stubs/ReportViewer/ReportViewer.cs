@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 
@@ -81,8 +80,19 @@ namespace Microsoft.Reporting.WinForms
                 throw new FileNotFoundException("The report definition was not found.", ReportPath);
             }
             XDocument doc = XDocument.Load(path);
-            HashSet<string> parameterNames = new HashSet<string>(doc.Descendants().Where(e => e.Name.LocalName == "ReportParameter").Select(e => (string)e.Attribute("Name")));
-            HashSet<string> dataSetNames = new HashSet<string>(doc.Descendants().Where(e => e.Name.LocalName == "DataSet").Select(e => (string)e.Attribute("Name")));
+            HashSet<string> parameterNames = new HashSet<string>();
+            HashSet<string> dataSetNames = new HashSet<string>();
+            foreach (XElement element in doc.Descendants())
+            {
+                if (element.Name.LocalName == "ReportParameter")
+                {
+                    parameterNames.Add((string)element.Attribute("Name"));
+                }
+                else if (element.Name.LocalName == "DataSet")
+                {
+                    dataSetNames.Add((string)element.Attribute("Name"));
+                }
+            }
             foreach (ReportParameter parameter in Parameters)
             {
                 if (!parameterNames.Contains(parameter.Name))

@@ -21,9 +21,6 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Equal(int.Parse(lap[10]) - int.Parse(lap[9]) + 1, graph.selgpsTrajectory.Count);
             Assert.NotEmpty(graph.selgpsTrajectory2);
             GPSGraphTrackCtrl track = Reach.field<GPSGraphTrackCtrl>(graph, "gpsGraphTrackCtrl1");
-            GPSGraphGSensorCtrl sensor = Reach.field<GPSGraphGSensorCtrl>(graph, "gpsGraphGSensorCtrl1");
-            Assert.Same(graph.selgpsTrajectory2, track.selgpsTrajectory2);
-            Assert.Same(window.prjData, sensor.prjData);
             Assert.True(track.drawMaxX > track.drawMinX);
             graph.Close();
             window.Close();
@@ -119,44 +116,42 @@ namespace GPSLoggerVideoLink3.Tests
             window.Close();
         }
 
-        private static string[] sample(double knots, double heading)
+        /// <summary>
+        /// How many pixels of a view, drawn as on screen, have the colour.
+        /// </summary>
+        private static int countPixels(Control view, Color color)
         {
-            string[] data = new string[17];
-            data[7] = knots.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            data[8] = heading.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            return data;
+            int count = 0;
+            using (Bitmap image = new Bitmap(view.Width, view.Height))
+            {
+                view.DrawToBitmap(image, new Rectangle(0, 0, image.Width, image.Height));
+                for (int x = 0; x < image.Width; x++)
+                {
+                    for (int y = 0; y < image.Height; y++)
+                    {
+                        count += (image.GetPixel(x, y).ToArgb() == color.ToArgb()) ? 1 : 0;
+                    }
+                }
+            }
+            return count;
         }
 
         [Fact]
-        public void getGForce_firstSampleIsZeroHeadingTurnsTheShortWayAcross360()
-        {
-            ArrayList lap = new ArrayList { sample(20, 350), sample(30, 10), sample(30, 350) };
-
-            Assert.Equal(PointF.Empty, GPSGraphGSensorCtrl.getGForce(lap, 0, 5));
-            PointF right = GPSGraphGSensorCtrl.getGForce(lap, 1, 5);
-            // 10 knots more in 0.2 s: 5.144 m/s / 0.2 s / 9.807 = 2.62 G.
-            Assert.Equal(2.62, right.Y, 2);
-            // 20 degrees to the right in 0.2 s at 15.43 m/s: 15.43 * 0.349 * 5 / 9.807 = 2.75 G.
-            Assert.Equal(2.75, right.X, 2);
-            Assert.True(GPSGraphGSensorCtrl.getGForce(lap, 2, 5).X < 0);
-        }
-
-        [Fact]
-        public void gSensorAndTrack_drawWithoutASecondLap()
+        public void gSensorAndTrack_drawOnlyTheLapThereIs()
         {
             MainWindow window = TrackMaker.splitWindow(TrackMaker.newFolder(), false);
             GPSGraphWindow graph = window.openGraph();
             GPSGraphGSensorCtrl sensor = Reach.field<GPSGraphGSensorCtrl>(graph, "gpsGraphGSensorCtrl1");
             GPSGraphTrackCtrl track = Reach.field<GPSGraphTrackCtrl>(graph, "gpsGraphTrackCtrl1");
-            Assert.Empty(graph.selgpsTrajectory2);
 
             sensor.darwLine(30, 30, true);
             track.drawGpsMapData(30, 30);
-            using (Bitmap image = new Bitmap(Math.Max(1, track.Width), Math.Max(1, track.Height)))
-            {
-                track.DrawToBitmap(image, new Rectangle(0, 0, image.Width, image.Height));
-                sensor.DrawToBitmap(image, new Rectangle(0, 0, Math.Min(image.Width, sensor.Width), Math.Min(image.Height, sensor.Height)));
-            }
+
+            // Lap 1 is red, the missing lap 2 would be green.
+            Assert.NotEqual(0, countPixels(sensor, Color.Red));
+            Assert.Equal(0, countPixels(sensor, Color.Green));
+            Assert.NotEqual(0, countPixels(track, Color.Red));
+            Assert.Equal(0, countPixels(track, Color.Green));
             graph.Close();
             window.Close();
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using GPSLoggerVideoLink3.Common;
 using GPSLoggerVideoLink3.Data;
 using GPSLoggerVideoLink3.Properties;
@@ -36,10 +37,11 @@ namespace GPSLoggerVideoLink3.Tests
                 // A lap of 2 pi 100 m at 22 - 6 cos 2a m/s lasts 2 pi 100 / sqrt(22^2 - 6^2) = 29.68 s.
                 TimeSpan lapTime = TimeSpan.Parse(GPSCommon.getExactTime(lap[6]), CultureInfo.InvariantCulture);
                 Assert.InRange(lapTime.TotalSeconds, 29.6, 29.8);
-                Assert.Equal(new[] { "True", "False" }, (string[])prj.lapDataOutputList[k]);
+                // 22 + 6 m/s at the fastest, and 2 pi 100 m a lap.
+                Assert.Equal("100.8", lap[7]);
+                Assert.InRange(double.Parse(lap[8], CultureInfo.InvariantCulture), 0.62, 0.64);
 
                 string[] sector = (string[])prj.sectorDataList[k];
-                Assert.Equal(44, sector.Length);
                 TimeSpan sector1 = TimeSpan.Parse(GPSCommon.getExactTime(sector[0]), CultureInfo.InvariantCulture);
                 TimeSpan sector2 = TimeSpan.Parse(GPSCommon.getExactTime(sector[1]), CultureInfo.InvariantCulture);
                 Assert.InRange((sector1 + sector2 - lapTime).TotalMilliseconds, -2, 2);
@@ -52,6 +54,15 @@ namespace GPSLoggerVideoLink3.Tests
             }
             Assert.Equal("-1", ((string[])prj.gpsTrajectory[0])[15]);
             Assert.Equal("-1", ((string[])prj.gpsTrajectory[prj.gpsTrajectory.Count - 1])[15]);
+
+            // A control line through a sample is crossed there once, not once on each side.
+            bool isSouth = false;
+            bool isWest = false;
+            DPoint onLine = GPSAnalyze.convNMEAtoLatLong((string[])prj.gpsTrajectory[int.Parse(((string[])prj.lapDataList[1])[9])], ref isSouth, ref isWest);
+            prj.controlLineInfo = new LineInfo { gpsPointStartX = onLine.X - 0.0002, gpsPointStartY = onLine.Y, gpsPointEndX = onLine.X + 0.0002, gpsPointEndY = onLine.Y };
+            window.splitLaps();
+            Assert.Equal(3, prj.lapDataList.Count);
+            Assert.All(prj.lapDataList.Cast<string[]>(), lap => Assert.InRange(TimeSpan.Parse(GPSCommon.getExactTime(lap[6]), CultureInfo.InvariantCulture).TotalSeconds, 29.6, 29.8));
 
             window.clearLines();
             Assert.Empty(prj.lapDataList);

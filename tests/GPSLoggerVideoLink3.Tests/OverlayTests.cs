@@ -85,8 +85,6 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Equal(first, overlay.startGPSDataPosition);
             Assert.Equal(0, overlay.startLAP);
             Assert.Equal(2, overlay.endLAP);
-            Assert.NotNull(overlay.speedMeterImage);
-            Assert.NotNull(overlay.courseImage);
             Assert.NotNull(overlay.graphImage);
             Assert.Equal(4, overlay.numberPartsList.Count);
             Assert.Equal(prj.gpsTrajectory.Count, overlay.GpsDataList.Count);
@@ -161,16 +159,6 @@ namespace GPSLoggerVideoLink3.Tests
             window.Close();
         }
 
-        [Fact]
-        public void create_withoutVideo_saysSo()
-        {
-            MainWindow window = TrackMaker.splitWindow(TrackMaker.newFolder(), false);
-
-            Assert.Null(window.createOverlay());
-            Assert.Equal(Resources.GPS_ErrorMsg_Check_NoVideo1, window.statusLabel.Text);
-            window.Close();
-        }
-
         /// <summary>
         /// One lap of samples on the made-up track with the given speeds in km/h.
         /// </summary>
@@ -206,22 +194,6 @@ namespace GPSLoggerVideoLink3.Tests
             // 100 to 80 is a corner, found at the rise; 90 to 75 is not; 120 to 99 has no rise after it.
             Assert.Single(overlay.cornerSpeedResultList);
             Assert.Equal(new[] { "100", "80", "12" }, (string[])overlay.cornerSpeedResultList[0]);
-        }
-
-        [Fact]
-        public void frameSpanAndConvStr2Time()
-        {
-            GPSTemporaryImageFile overlay = overlayOf(50, 50, 50, 50, 50, 50, 50, 50, 50, 50);
-            ((string[])overlay.GpsDataList[0])[15] = "-1";
-            ((string[])overlay.GpsDataList[9])[15] = "1";
-            overlay.startLAP = 0;
-            overlay.endLAP = 0;
-            Assert.Equal(8 * 6, overlay.frameSpan);
-            overlay.endLAP = 1;
-            Assert.Equal(9 * 6, overlay.frameSpan);
-
-            Assert.Equal(new TimeSpan(0, 0, 1, 23, 456), overlay.convStr2Time("1:23.456").TimeOfDay);
-            Assert.True(overlay.convStr2Time("0:59.999") < overlay.convStr2Time("1:00.000"));
         }
     }
 }

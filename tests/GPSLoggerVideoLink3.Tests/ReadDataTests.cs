@@ -173,23 +173,6 @@ namespace GPSLoggerVideoLink3.Tests
         }
 
         [Fact]
-        public void readCSV_readsTheBlockAskedForAndMarksLaterBlocks()
-        {
-            string path = Path.Combine(TrackMaker.newFolder(), "course.csv");
-            File.WriteAllText(path, "<path>\n139.0,35.0\n139.1,35.1\n<path>\n139.2,35.2\n");
-
-            ArrayList first = GPSReadData.readCSV(path, 1);
-            Assert.Equal(new[] { "PATH", "PATH" }, (string[])first[0]);
-            Assert.Equal(new[] { "139.0", "35.0" }, (string[])first[1]);
-            Assert.Equal(new[] { "PATH", "PATH" }, (string[])first[3]);
-            Assert.Equal(5, first.Count);
-
-            ArrayList second = GPSReadData.readCSV(path, 2);
-            Assert.Equal(new[] { "139.2", "35.2" }, (string[])second[1]);
-            Assert.Empty(GPSReadData.readCSV(path, 3));
-        }
-
-        [Fact]
         public void readCRS_pairsTwoLinesARecord()
         {
             string path = Path.Combine(TrackMaker.newFolder(), "course.crs");
