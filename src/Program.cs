@@ -32,15 +32,10 @@ namespace GPSLoggerVideoLink3
             pump.Start();
         }
 
-        private static void pump_Tick(object sender, EventArgs e)
-        {
-            pumpDispatcher();
-        }
-
         /// <summary>
         /// Runs what is due on this thread's dispatcher, then returns.
         /// </summary>
-        public static void pumpDispatcher()
+        private static void pump_Tick(object sender, EventArgs e)
         {
             DispatcherFrame frame = new DispatcherFrame();
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(exitFrame), frame);
