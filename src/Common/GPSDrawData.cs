@@ -75,6 +75,7 @@ namespace GPSLoggerVideoLink3.Common
                     {
                         yValue = 90.0 - yValue;
                         isSsouthLatitude = true;
+                        drawGPSBaseData.isSouthLatitude = true;
                     }
                     if(fields[6] == "W")
                     {
@@ -101,6 +102,7 @@ namespace GPSLoggerVideoLink3.Common
                     {
                         yValue = 90.0 + yValue;
                         isSsouthLatitude = true;
+                        drawGPSBaseData.isSouthLatitude = true;
                     }
                     drawGPSBaseData.workX = (long)(xValue * 1000000.0);
                     drawGPSBaseData.workY = (long)(yValue * 1000000.0);
@@ -132,10 +134,9 @@ namespace GPSLoggerVideoLink3.Common
             // example a span of 9900 units over a 1000 px width gives 10 units per pixel.
             drawGPSBaseData.midX /= gr.VisibleClipBounds.Width - CONS_COURCEVIEW_MARGIN_PIXEL;
             drawGPSBaseData.midY /= gr.VisibleClipBounds.Height - CONS_COURCEVIEW_MARGIN_PIXEL;
-            // The larger ratio wins so the whole track fits on both axes. If either span is zero
-            // (a single point, or a purely north-south or east-west track), scale keeps its
-            // previous value, which is 1 after initialisation.
-            if(drawGPSBaseData.midX > 0f && drawGPSBaseData.midY > 0f)
+            // The larger ratio wins so the whole track fits on both axes. If both spans are zero
+            // (a single point), scale keeps its previous value, which is 1 after initialisation.
+            if(drawGPSBaseData.midX > 0f || drawGPSBaseData.midY > 0f)
             {
                 drawGPSBaseData.scale = ((drawGPSBaseData.midX > drawGPSBaseData.midY) ? drawGPSBaseData.midX : drawGPSBaseData.midY);
             }
@@ -169,6 +170,12 @@ namespace GPSLoggerVideoLink3.Common
                 }
                 double longitude = double.Parse(fields[0]);
                 double latitude = double.Parse(fields[1]);
+                // Metres per arc-second of longitude at this latitude: half the equatorial
+                // circumference divided by the 648000 arc-seconds in 180 degrees, times
+                // cos(latitude), taken before a southern latitude is folded. At the equator this
+                // is about 30.9, the fixed latitude factor. Dividing both by 31 keeps the
+                // east-west and north-south pixel sizes proportional.
+                double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(latitude / 180.0 * Math.PI) / 648000.0);
                 if(longitude < 0.0)
                 {
                     longitude = 180.0 - longitude * -1.0;
@@ -180,12 +187,6 @@ namespace GPSLoggerVideoLink3.Common
                     isSsouthLatitude = true;
                 }
                 double latitudeFactor = 30.9;
-                // Metres per arc-second of longitude at this latitude: half the equatorial
-                // circumference divided by the 648000 arc-seconds in 180 degrees, times
-                // cos(latitude). At the equator this is about 30.9, the fixed latitude factor.
-                // Dividing both by 31 keeps the east-west and north-south pixel sizes
-                // proportional.
-                double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(latitude / 180.0 * Math.PI) / 648000.0);
                 currentX = (long)((longitude * 1000000.0 - (double)drawGPSBaseData.aveX) * -1.0 * (longitudeFactor / 31.0));
                 currentY = (long)((latitude * 1000000.0 - (double)drawGPSBaseData.aveY) * (latitudeFactor / 31.0));
                 currentY *= -1;
@@ -375,12 +376,14 @@ namespace GPSLoggerVideoLink3.Common
                         }
                         // Once a lap has more points than its recorded end-minus-start index
                         // range, the scan jumps to the first point of the next lap, so the extra
-                        // points are left out of the count and the sum.
+                        // points are left out of the count and the sum. The step back lets the
+                        // loop's own step land on that first point.
                         if(pointCount > int.Parse(lapData[10]) - int.Parse(lapData[9]))
                         {
                             for(; i < gpsTargetList.Count && short.Parse(((string[])gpsTargetList[i])[15]) == lap; i++)
                             {
                             }
+                            i--;
                         }
                     }
                 }
@@ -465,6 +468,8 @@ namespace GPSLoggerVideoLink3.Common
                 double latitudeFraction = double.Parse(latitudeParts[1]) * 1E-06 / 60.0;
                 double longitude = longitudeDegrees + longitudeMinutes + longitudeFraction;
                 double latitude = latitudeDegrees + latitudeMinutes + latitudeFraction;
+                // The east-west scale takes the cosine of the latitude before it is folded.
+                double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(latitude / 180.0 * Math.PI) / 648000.0);
                 if(points[4] == "S")
                 {
                     latitude = 90.0 - latitude;
@@ -474,7 +479,6 @@ namespace GPSLoggerVideoLink3.Common
                     longitude = 180.0 - longitude;
                 }
                 double latitudeFactor = 30.9;
-                double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(latitude / 180.0 * Math.PI) / 648000.0);
                 result.X = (int)((long)(TargetPoint.X / 2) + ((long)(longitude * 1000000.0) - drawGPSBaseData.aveX) / drawGPSBaseData.scale * (longitudeFactor / 31.0));
                 // The latitude offset is negated because screen Y grows downward.
                 result.Y = (int)((long)(TargetPoint.Y / 2) + ((long)(latitude * 1000000.0) - drawGPSBaseData.aveY) * -1L / drawGPSBaseData.scale * (latitudeFactor / 31.0));
@@ -484,8 +488,9 @@ namespace GPSLoggerVideoLink3.Common
                 double latitude = double.Parse(points[3]);
                 double latitudeFactor = 30.9;
                 double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(latitude / 180.0 * Math.PI) / 648000.0);
-                result.X = (int)(TargetPoint.X / 2 + (double.Parse(points[5]) * 1000000.0 - (double)drawGPSBaseData.aveX) * -1.0 / (double)drawGPSBaseData.scale * (longitudeFactor / 31.0));
-                result.Y = (int)(TargetPoint.Y / 2 + (double.Parse(points[3]) * 1000000.0 - (double)drawGPSBaseData.aveY) / (double)drawGPSBaseData.scale * (latitudeFactor / 31.0));
+                result.X = (int)(TargetPoint.X / 2 + (double.Parse(points[5]) * 1000000.0 - (double)drawGPSBaseData.aveX) / (double)drawGPSBaseData.scale * (longitudeFactor / 31.0));
+                // As in the NMEA branch, east is to the right and north is up.
+                result.Y = (int)(TargetPoint.Y / 2 + (double.Parse(points[3]) * 1000000.0 - (double)drawGPSBaseData.aveY) * -1.0 / (double)drawGPSBaseData.scale * (latitudeFactor / 31.0));
             }
             return result;
         }
@@ -498,6 +503,11 @@ namespace GPSLoggerVideoLink3.Common
         {
             double latitude = ((double)(targetSize.Y / 2 - position.Y) / 0.996774193548387 * (double)drawGPSBaseData.scale + (double)drawGPSBaseData.aveY) / 1000000.0;
             double longitude = ((double)position.Y / (double)targetSize.Y * (double)(drawGPSBaseData.maxY - drawGPSBaseData.minY) * areaRate + (double)drawGPSBaseData.minY) / 1000000.0;
+            // A southern latitude is unfolded for the cosine, as GetBitMapPosition takes it.
+            if(drawGPSBaseData.isSouthLatitude)
+            {
+                longitude = 90.0 - longitude;
+            }
             double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(longitude / 180.0 * Math.PI) / 648000.0);
             return new DPoint((((double)(targetSize.X / 2 - position.X) * -1.0 / (longitudeFactor / 31.0) * (double)drawGPSBaseData.scale + (double)drawGPSBaseData.aveX) / 1000000.0), latitude);
         }
@@ -562,6 +572,7 @@ namespace GPSLoggerVideoLink3.Common
                 Point bitMapPosition = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), points, analyseNmea: true);
                 SolidBrush brush = new SolidBrush(Color.Blue);
                 gr.FillEllipse(brush, bitMapPosition.X - 3, bitMapPosition.Y - 3, 6, 6);
+                brush.Dispose();
             }
             if(mode.Equals(CONS_GPSTRAJECTORY_GPSPOINT_DECOEMODE_END))
             {
@@ -569,6 +580,7 @@ namespace GPSLoggerVideoLink3.Common
                 Point bitMapPosition2 = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), points2, analyseNmea: true);
                 SolidBrush brush2 = new SolidBrush(Color.Green);
                 gr.FillEllipse(brush2, bitMapPosition2.X - 3, bitMapPosition2.Y - 3, 6, 6);
+                brush2.Dispose();
             }
             if(mode.Equals(CONS_GPSTRAJECTORY_GPSPOINT_DECOEMODE_STOP))
             {
@@ -581,6 +593,7 @@ namespace GPSLoggerVideoLink3.Common
                         gr.DrawEllipse(Pens.Gray, bitMapPosition3.X - 3, bitMapPosition3.Y - 3, 6, 6);
                         SolidBrush brush3 = new SolidBrush(Color.LightGray);
                         gr.FillEllipse(brush3, bitMapPosition3.X - 3 + 1, bitMapPosition3.Y - 3 + 1, 4, 4);
+                        brush3.Dispose();
                     }
                 }
             }
@@ -602,6 +615,7 @@ namespace GPSLoggerVideoLink3.Common
                 {
                     Pen pen = new Pen(Color.Blue, 1f);
                     gr.DrawLine(pen, previousPoint.X, previousPoint.Y, currentPoint.X, currentPoint.Y);
+                    pen.Dispose();
                 }
                 if(double.Parse(fields[7]) <= CONS_GPSTRAJECTORY_LOWSPEED_TMP)
                 {

@@ -353,6 +353,7 @@ namespace GPSLoggerVideoLink3.Common
         // The outline sits 1 px outside the image so it is not covered when the image is drawn
         // over it.
         g.DrawRectangle(pen, rect.Location.X - 1, rect.Location.Y - 1, rect.Width + 1, rect.Height + 1);
+        pen.Dispose();
       }
 
       // 画像描画
@@ -438,6 +439,7 @@ namespace GPSLoggerVideoLink3.Common
 
       // フォントを破棄
       stringFont.Dispose();
+      strFormat.Dispose();
     }
 
     /// <summary>範囲を登録する(部品の場所登録)</summary>
@@ -927,11 +929,12 @@ namespace GPSLoggerVideoLink3.Common
     /// <param name="e">EventArgs</param>
     protected override void OnMouseUp(MouseEventArgs e)
     {
-      // Ends any drag and clears the selected part. The next hover must hit-test again before
-      // another drag.
+      // Ends any drag and clears the selected part, then hit-tests the part under the cursor
+      // again, so a press without a move drags that part.
       this.isMouseDown = false;
       this.opeStatus = ST_INIT;
       this.selectedPartsKind = SP_INIT;
+      this.OnMouseMove(e);
     }
 
     /// <summary>矩形の枠内でクリックされていたら、実行処理をします</summary>
@@ -1175,9 +1178,14 @@ namespace GPSLoggerVideoLink3.Common
               }
             }
 
-            // The top-left stays put, so no position change is needed. In this horizontal branch
-            // there is no margin check; the vertical branch below has one.
+            // The top-left stays put, so no position change is needed. If the box would cross the
+            // right or bottom margin, only the font size is restored, as in the vertical branch.
             strSize = this.getStrSize(partskind, dispRectInf);
+            if (imageStartY + strSize.Height * dispRectInf.Length > thisHeight - paddYHold ||
+                 imageStartX + strSize.Width > thisWidth - paddXHold)
+            {
+              this.partsFontSizeArr[partskind] = fontSizeHold;
+            }
             break;
           default:
             break;
@@ -1343,6 +1351,7 @@ namespace GPSLoggerVideoLink3.Common
       // リソースを破棄
       g.Dispose();
       stringFont.Dispose();
+      strFormat.Dispose();
 
       return strSize;
     }

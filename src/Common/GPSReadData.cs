@@ -410,8 +410,12 @@ namespace GPSLoggerVideoLink3.Common
                         if (readOneLine.IndexOf(',') != -1)
                         {
                             string[] checkData = readOneLine.Split(',');
-                            // A time field shorter than 6 characters throws here. The catch below
-                            // then returns an empty list, as does a missing file.
+                            // A line without a 6-character time, such as one logged before a fix,
+                            // takes no part in the count. A missing file gives an empty list.
+                            if (checkData[1].Length < 6)
+                            {
+                                continue;
+                            }
                             if (checkData[1].Substring(0, 6).Equals(chkTime))
                             {
                                 chkCount++;
@@ -473,7 +477,7 @@ namespace GPSLoggerVideoLink3.Common
                         string[] splitData = readOneLine.Split(',');
                         // At 5 rows per second, a row must have exactly 12 fields and 6-character
                         // time and date. Otherwise, 11 or more fields and 6–10 characters each.
-                        if (prjData.gpsRate == 5)
+                        if (dataRate.Length == 5)
                         {
                             if (splitData.Length != 12 || splitData[1].Length != 6 ||
                                 splitData[9].Length != 6)
@@ -530,10 +534,9 @@ namespace GPSLoggerVideoLink3.Common
                         // the last second seen.
                         if (!splitData[2].Equals("A"))
                         {
-                            if (lastDate.Equals(""))
+                            if (causeData.Count == 0)
                             {
-                                // This counts only while lastDate is empty, and the first row of
-                                // any kind sets lastDate, so the count ends as 0 or 1.
+                                // Only the rows before the first kept row are counted.
                                 chkCnt++;
                             }
                             lastTime = splitData[1];
@@ -557,11 +560,11 @@ namespace GPSLoggerVideoLink3.Common
                                 if (addCnt != 0 && addCnt < dataRate.Length)
                                 {
                                     string[] tmpData = (string[])causeData[causeData.Count - 1];
-                                    string[] data2 = new string[17];
-                                    tmpData.CopyTo(data2, 0);
-                                    string tmpTime = data2[1].Substring(0, 6);
+                                    string tmpTime = tmpData[1].Substring(0, 6);
                                     for (int j = addCnt; j < dataRate.Length; j++)
                                     {
+                                        string[] data2 = new string[17];
+                                        tmpData.CopyTo(data2, 0);
                                         data2[1] = tmpTime + dataRate[j];
                                         causeData.Add(data2);
                                     }
@@ -599,10 +602,12 @@ namespace GPSLoggerVideoLink3.Common
                                     {
                                         causeData.Clear();
                                     }
-                                    else if (ts.TotalSeconds > 1)
+                                    else if (ts.TotalSeconds > 1 && causeData.Count > 0)
                                     {
                                         // Each missing second after the last kept one is filled
                                         // with copies of the last row, one per sub-second slot.
+                                        // Rows without a fix before the first kept row leave
+                                        // nothing to copy and no gap to fill.
                                         for (int j = 1; j < ts.TotalSeconds; j++)
                                         {
                                             dt2 = dt3.AddSeconds(j);
@@ -1167,7 +1172,8 @@ namespace GPSLoggerVideoLink3.Common
 
         /// <summary>
         /// Reads a box header. It returns the number of bytes read, and less than 8 means end of
-        /// file. boxSize is the full box size including the header.
+        /// file. boxSize is the full box size including the header, less the 8 bytes of a 64-bit
+        /// size field.
         /// </summary>
         private static int readMP4BOXInfo(FileStream fs, int bufPos, ref long boxSize, ref string typestr)
         {
@@ -1214,7 +1220,9 @@ namespace GPSLoggerVideoLink3.Common
                 buf_int[5] = buf[2];
                 buf_int[6] = buf[1];
                 buf_int[7] = buf[0];
-                boxSize = BitConverter.ToInt64(buf_int, 0);
+                // The 8 bytes of the 64-bit size are taken off, so boxSize - 8 is the body
+                // length for both header forms.
+                boxSize = BitConverter.ToInt64(buf_int, 0) - 8;
             }
             return num;
         }

@@ -51,6 +51,8 @@ namespace GPSLoggerVideoLink3.Common
         {
             // Stays null when the key or value is missing, or when the registry call throws.
             Object registoryData = null;
+            // Cleared first, so that after the call it holds the message of a failure only.
+            this.errorMessage = "";
             try
             {
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(REG_KEY);
@@ -84,7 +86,6 @@ namespace GPSLoggerVideoLink3.Common
             {
                 this.errorMessage = e.Message;
             }
-            this.errorMessage = "";
             return registoryData;
         }
         /// <summary>
@@ -94,6 +95,7 @@ namespace GPSLoggerVideoLink3.Common
         /// <param name="val">データ</param>
         private void setRegistory(string id, Object val)
         {
+            this.errorMessage = "";
             try
             {
                 // CreateSubKey opens the key or creates it, so the first write needs no setup.
@@ -128,7 +130,6 @@ namespace GPSLoggerVideoLink3.Common
             {
                 this.errorMessage = e.Message;
             }
-            this.errorMessage = "";
         }
         /// <summary>
         /// IDで登録されているレジストリデータを取得
@@ -138,6 +139,7 @@ namespace GPSLoggerVideoLink3.Common
         private Object getUserRegistory(string id)
         {
             Object registoryData = null;
+            this.errorMessage = "";
             try
             {
                 // Per-user settings, readable without administrator rights.
@@ -172,7 +174,6 @@ namespace GPSLoggerVideoLink3.Common
             {
                 this.errorMessage = e.Message;
             }
-            this.errorMessage = "";
             return registoryData;
         }
         /// <summary>
@@ -182,9 +183,11 @@ namespace GPSLoggerVideoLink3.Common
         /// <param name="val">データ</param>
         private void setUserRegistory(string id, Object val)
         {
+            this.errorMessage = "";
             try
             {
-                RegistryKey key = Registry.CurrentUser.CreateSubKey(REG_KEY);
+                // The key is closed on leaving, also when SetValue throws.
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(REG_KEY))
                 if (key != null)
                 {
                     //  キー情報を取得
@@ -214,7 +217,6 @@ namespace GPSLoggerVideoLink3.Common
             {
                 this.errorMessage = e.Message;
             }
-            this.errorMessage = "";
         }
 
         public string getUserRegistoryData(string key)

@@ -21,5 +21,9 @@ namespace GPSLoggerVideoLink3.Data
         public long workY;
         public long aveX;
         public long aveY;
+        /// <summary>
+        /// Set when a southern latitude was folded, so a pixel can be turned back into degrees.
+        /// </summary>
+        public bool isSouthLatitude;
     }
 }

@@ -23,10 +23,16 @@ namespace GPSLoggerVideoLink3.Tests
             return rows;
         }
 
-        [Fact]
-        public void mapPixels_fitTheTrackAndClicksComeBackAsDegrees()
+        [Theory]
+        [InlineData("N")]
+        [InlineData("S")]
+        public void mapPixels_fitTheTrackAndClicksComeBackAsDegrees(string hemisphere)
         {
             ArrayList rows = samples(30);
+            foreach (string[] row in rows)
+            {
+                row[4] = hemisphere;
+            }
             using (Bitmap image = new Bitmap(400, 300))
             using (Graphics g = Graphics.FromImage(image))
             {
@@ -38,8 +44,10 @@ namespace GPSLoggerVideoLink3.Tests
                 Assert.Equal(rows.Count, drawn.Count);
                 int[] xs = drawn.Cast<string[]>().Select(d => int.Parse(d[13])).ToArray();
                 int[] ys = drawn.Cast<string[]>().Select(d => int.Parse(d[14])).ToArray();
-                // The round track fills the height, less the margin, and is centred.
+                // The round track fills the height, less the margin, is as wide as high, and is
+                // centred.
                 Assert.InRange(ys.Max() - ys.Min(), 280, 291);
+                Assert.InRange(xs.Max() - xs.Min(), 280, 291);
                 Assert.InRange(xs.Max() + xs.Min(), 396, 404);
                 // The east side of the track (the first sample) is on the right.
                 Assert.InRange(xs[0], xs.Max() - 1, xs.Max());
@@ -51,6 +59,17 @@ namespace GPSLoggerVideoLink3.Tests
                 // One pixel is about 0.7 m, some 8e-6 degrees.
                 Assert.Equal(sample.X, point.X, 4);
                 Assert.Equal(sample.Y, point.Y, 4);
+
+                if (hemisphere == "N")
+                {
+                    // The same sample in degrees lands on the same pixel.
+                    string[] degrees = new string[7];
+                    degrees[3] = sample.Y.ToString("R");
+                    degrees[5] = sample.X.ToString("R");
+                    Point pixel = GPSDrawData.GetBitMapPosition(baseData, new Point(400, 300), degrees, false);
+                    Assert.InRange(pixel.X, xs[0] - 1, xs[0] + 1);
+                    Assert.InRange(pixel.Y, ys[0] - 1, ys[0] + 1);
+                }
             }
         }
 

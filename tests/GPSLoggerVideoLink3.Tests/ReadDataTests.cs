@@ -15,8 +15,9 @@ namespace GPSLoggerVideoLink3.Tests
         {
             Directory.CreateDirectory(GPSPath.temporaryDirPath);
             List<string> log = TrackMaker.nmeaRows(10, 0);
-            // Seconds 3, 4 and 5 are missing.
+            // Seconds 3, 4 and 5 are missing, and so are the last two rows of second 7.
             log.RemoveRange(15, 15);
+            log.RemoveRange(23, 2);
             string path = Path.Combine(TrackMaker.newFolder(), "gap.txt");
             File.WriteAllLines(path, log);
             ProjectData prj = new ProjectData();
@@ -37,6 +38,53 @@ namespace GPSLoggerVideoLink3.Tests
                 Assert.Equal(lastBefore[5], ((string[])rows[i])[5]);
             }
             Assert.NotEqual(lastBefore[5], ((string[])rows[30])[5]);
+            Assert.Equal(((string[])rows[37])[5], ((string[])rows[38])[5]);
+            Assert.Equal(((string[])rows[37])[5], ((string[])rows[39])[5]);
+        }
+
+        [Fact]
+        public void readNmeaData_rowsBeforeTheFirstFix_areLeftOut()
+        {
+            Directory.CreateDirectory(GPSPath.temporaryDirPath);
+            List<string> log = new List<string> { "$GPRMC,,V,,,,,,,,,,N" };
+            // One second without a fix, then the fix three seconds later.
+            log.AddRange(TrackMaker.nmeaRows(1, 0).ConvertAll(noFix));
+            log.AddRange(TrackMaker.nmeaRows(7, 0).GetRange(15, 20));
+            string path = Path.Combine(TrackMaker.newFolder(), "nofix.txt");
+            File.WriteAllLines(path, log);
+
+            ArrayList rows = GPSReadData.readNmeaData(path, new ProjectData(), true);
+
+            Assert.Equal(20, rows.Count);
+            DateTime start = TimeZoneInfo.ConvertTimeFromUtc(new DateTime(2026, 12, 13, 12, 0, 3), TimeZoneInfo.Local);
+            Assert.Equal(start.ToString("HHmmss.fff"), ((string[])rows[0])[1]);
+        }
+
+        private static string noFix(string row)
+        {
+            return row.Replace(",A,", ",V,");
+        }
+
+        [Fact]
+        public void readNmeaData_secondLog_isCheckedAtItsOwnRate()
+        {
+            // A 10 Hz log with hundredths in its times, read as log 2 after a 5 Hz log 1.
+            List<string> log = TrackMaker.nmeaRows(8, 0);
+            for (int i = 0; i < log.Count; i++)
+            {
+                string[] fields = log[i].Split(',');
+                fields[1] = new DateTime(2026, 12, 13, 12, 0, 0).AddMilliseconds(100 * i).ToString("HHmmss.ff");
+                log[i] = string.Join(",", fields);
+            }
+            string path = Path.Combine(TrackMaker.newFolder(), "ten.txt");
+            File.WriteAllLines(path, log);
+            ProjectData prj = new ProjectData();
+            prj.gpsRate = 5;
+
+            ArrayList rows = GPSReadData.readNmeaData(path, prj, false);
+
+            Assert.Equal(40, rows.Count);
+            Assert.Equal(10, prj.gpsRate2);
         }
 
         [Fact]
@@ -79,18 +127,31 @@ namespace GPSLoggerVideoLink3.Tests
         /// <summary>
         /// An MP4 whose GPS track (handler "DYI GPS") holds one NMEA row a sample.
         /// </summary>
-        private static string writeMp4(string folder, string[] samples)
+        private static string writeMp4(string folder, string[] samples, bool largeMdat = false)
         {
             MemoryStream file = new MemoryStream();
             writeBox(file, "ftyp", new byte[] { (byte)'i', (byte)'s', (byte)'o', (byte)'m', 0, 0, 2, 0 });
-            long mdatStart = file.Length + 8;
+            long mdatStart = file.Length + (largeMdat ? 16 : 8);
             MemoryStream mdat = new MemoryStream();
             foreach (string sample in samples)
             {
                 byte[] bytes = System.Text.Encoding.ASCII.GetBytes(sample);
                 mdat.Write(bytes, 0, bytes.Length);
             }
-            writeBox(file, "mdat", mdat.ToArray());
+            if (largeMdat)
+            {
+                // Size 1: the size follows as 64 bits.
+                writeInt(file, 1);
+                file.Write(System.Text.Encoding.ASCII.GetBytes("mdat"), 0, 4);
+                writeInt(file, 0);
+                writeInt(file, (int)mdat.Length + 16);
+                mdat.WriteTo(file);
+                writeBox(file, "free", System.Text.Encoding.ASCII.GetBytes("padding padding "));
+            }
+            else
+            {
+                writeBox(file, "mdat", mdat.ToArray());
+            }
 
             MemoryStream stsz = new MemoryStream();
             writeInt(stsz, 0);
@@ -160,6 +221,9 @@ namespace GPSLoggerVideoLink3.Tests
             ArrayList rows = GPSReadData.readNmeaData(mp4, prj, true);
             Assert.Equal(30, rows.Count);
             Assert.Equal(5, prj.gpsRate);
+
+            string large = writeMp4(TrackMaker.newFolder(), samples, true);
+            Assert.Equal(samples, File.ReadAllLines(GPSReadData.readNmeaDataFromMP4(large)));
         }
 
         [Fact]
