@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using Microsoft.Reporting;
 using Microsoft.Reporting.WinForms;
 using GPSLoggerVideoLink3.Data;
@@ -22,13 +23,18 @@ namespace GPSLoggerVideoLink3
             prjData = new ProjectData();
             
             // 画像ファイルを作成する。
-            Image imgInp = Image.FromFile("SampImag.jpg");
+            // A copy is drawn on, so the file is not held open and can be written back below.
+            Image imgInp;
+            using (Image loaded = Image.FromFile("SampImag.jpg"))
+            {
+                imgInp = new Bitmap(loaded);
+            }
 
             // The image is cleared to white, but only the 1000 by 1000 area from the origin.
             SolidBrush TextBrushBack = new SolidBrush(Color.White);
             
-            // Everything drawn goes onto imgInp in memory. Nothing is ever written back to the
-            // file.
+            // Everything drawn goes onto imgInp in memory, which is written back to the file at
+            // the end.
             gr = Graphics.FromImage(imgInp);
 
             // 白で画面クリア
@@ -37,17 +43,6 @@ namespace GPSLoggerVideoLink3
             // コースの表示を行う
             DrawGPSBaseData drawGPSBaseData = GPSDrawData.drawBaseData_Initialize();
 
-            // 画像の保存
-            using (FileStream tempfile = System.IO.File.Create("SampImag.jpg"))
-            {
-                // File.Create overwrites SampImag.jpg with an empty file while imgInp still came
-                // from it.
-                if (tempfile != null)
-                {
-                    tempfile.Close();
-                }
-            }
-
             // 初期化が終わったらコースデータの登録処理へ
             if (prjData.courseFilePath != "")
             {
@@ -55,8 +50,19 @@ namespace GPSLoggerVideoLink3
                 drawCourceData(prjData.courseFilePath, gr, drawGPSBaseData);
             }
 
-            // Only the Graphics is released; imgInp and the brush are not disposed.
             gr.Dispose();
+
+            // 画像の保存
+            using (FileStream tempfile = System.IO.File.Create("SampImag.jpg"))
+            {
+                if (tempfile != null)
+                {
+                    imgInp.Save(tempfile, ImageFormat.Jpeg);
+                    tempfile.Close();
+                }
+            }
+            imgInp.Dispose();
+            TextBrushBack.Dispose();
 
         }
         private void drawCourceData(String path, Graphics gr, DrawGPSBaseData drawGPSBaseData)
@@ -110,6 +116,7 @@ namespace GPSLoggerVideoLink3
                 }
                 this.prjData.courseTrajectory.AddRange(alTrajectory);
             }
+            penTrajectory.Dispose();
         }
 
         private DrawGPSBaseData pDrowGPSBaseData = new DrawGPSBaseData();

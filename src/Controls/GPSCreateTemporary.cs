@@ -302,7 +302,7 @@ namespace GPSLoggerVideoLink3.Controls
 						break;
 				}
 
-				int height = (isMain) ? prjData.videoInfo1.videoImageSourceHeight/5 : prjData.videoInfo2.videoImageSourceWidth/5;
+				int height = (isMain) ? prjData.videoInfo1.videoImageSourceHeight/5 : prjData.videoInfo2.videoImageSourceHeight/5;
 				// The default distance panel is placed from the lap panel width, so the lap panel
 				// image must be chosen before this point.
 				img.distancePanelPos = new Point( vInfo.videoImageSourceWidth/2 - margneLR - img.lapPanelImage.Width, height + margneUD + distanceFontSize );
@@ -420,13 +420,15 @@ namespace GPSLoggerVideoLink3.Controls
 				}
 				if( imgGPSData != null )
 				{
-					// When not fixed size, the image is redrawn at the rectImage size and the
-					// loaded original is disposed.
+					// When not fixed size, the image is redrawn at the size of this side's rectImage
+					// and the loaded original is disposed.
 					if( !prjData.isFixedSizeImage )	// 固定でなければリサイズ
 					{
-						Bitmap bmpGPSData = new Bitmap( ( int )prjData.rectImage.Width, ( int )prjData.rectImage.Height );
+						RectangleF rectImage = ( isMain ) ? prjData.rectImage : prjData.rectImage2;
+						Bitmap bmpGPSData = new Bitmap( ( int )rectImage.Width, ( int )rectImage.Height );
 						Graphics g_view = Graphics.FromImage( bmpGPSData );
-						g_view.DrawImage( imgGPSData, 0, 0, ( int )prjData.rectImage.Width, ( int )prjData.rectImage.Height );
+						g_view.DrawImage( imgGPSData, 0, 0, ( int )rectImage.Width, ( int )rectImage.Height );
+						g_view.Dispose();
 						imgGPSData.Dispose();
 						img.titleImage = bmpGPSData;
 					}
@@ -453,7 +455,7 @@ namespace GPSLoggerVideoLink3.Controls
 					// The default graph starts at the lap panel's X minus half the source width
 					// and spans half the width minus the margin.
 					int width = (isMain) ? img.lapPanelPos.X - prjData.videoInfo1.videoImageSourceWidth/2 : img.lapPanelPos.X - prjData.videoInfo2.videoImageSourceWidth/2;
-					int height = (isMain) ? prjData.videoInfo1.videoImageSourceHeight/5 : prjData.videoInfo2.videoImageSourceWidth/5;
+					int height = (isMain) ? prjData.videoInfo1.videoImageSourceHeight/5 : prjData.videoInfo2.videoImageSourceHeight/5;
 					int posX = width;
 					int posY = margneUD;
 					img.graphPos = new Point( posX, posY );
@@ -878,15 +880,15 @@ namespace GPSLoggerVideoLink3.Controls
 				img.ctrlLineEnd = new DPoint( prjData.controlLineInfo.gpsPointEndX, prjData.controlLineInfo.gpsPointEndY );
 			}
 
-			// The offset is clamped to the current position so the computed start frame cannot go
-			// negative. For example, position 1.5 with offset 3 becomes offset 1.5.
+			// Each offset is clamped to its own video's current position so the computed start
+			// frame cannot go negative. For example, position 1.5 with offset 3 becomes offset 1.5.
 			if( vInfo.videoCurrentPosition - offsetTime < 0 )
 			{
 				offsetTime = vInfo.videoCurrentPosition;
 			}
 			if( !vInfo_sub.videoFilePath.Equals("") )
 			{
-				if( vInfo_sub.videoCurrentPosition - offsetTime < 0 )
+				if( vInfo_sub.videoCurrentPosition - offsetTimeSub < 0 )
 				{
 					offsetTimeSub = vInfo_sub.videoCurrentPosition;
 				}

@@ -296,9 +296,9 @@ namespace GPSLoggerVideoLink3.Controls
                     {
                         content[3] = Math.Round(before, 1);
                         findPlayPoint = true;
-                        // rows.Count is this row's index before the Add, so currentPos is that
-                        // index plus one.
-                        currentPos = rows.Count + 1;
+                        // rows.Count before the Add is this row's zero-based index, as in time
+                        // mode.
+                        currentPos = rows.Count;
                     }
                     // Track 2's marker is placed only when track 2 has samples. getChartPointSub
                     // uses track 2's own mapping list.
@@ -664,6 +664,11 @@ namespace GPSLoggerVideoLink3.Controls
             {
                 return;
             }
+            // The bitmap of the previous redraw is released before a new one takes its place.
+            if (this.pictureBox1.Image != null)
+            {
+                this.pictureBox1.Image.Dispose();
+            }
             this.pictureBox1.Image = new Bitmap(this.pictureBox1.Width, this.pictureBox1.Height);
             Graphics graphics = Graphics.FromImage(this.pictureBox1.Image);
             Pen pen = new Pen(Color.LightGray);
@@ -725,8 +730,8 @@ namespace GPSLoggerVideoLink3.Controls
                 }
                 else
                 {
-                    // Rows are samples in time mode, so the step is divided by gpsRate1.
-                    TimeSpan ts = new TimeSpan(0, 0, (int)(periodStart + (this.ViewSize / 10f * i / gpsRate1)));
+                    // Rows are samples in time mode, so the row is divided by gpsRate1.
+                    TimeSpan ts = new TimeSpan(0, 0, (int)((periodStart + (this.ViewSize / 10f * i)) / gpsRate1));
                     string dTime = (ts).ToString(@"hh\:mm\:ss");
                     graphics.DrawString(dTime, font, brush, (float)((point.X + (num2 * i)) - 15), (float)(point.Y + 6));
                 }

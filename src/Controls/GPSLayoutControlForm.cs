@@ -276,7 +276,7 @@ namespace GPSLoggerVideoLink3.Controls
             RectangleF distanceRect = isMain ? prjData.rectDistanceImage : prjData.rectDistanceImage2;
             int distanceSetting = isMain ? prjData.rectDistanceImageSetting : prjData.rectDistanceImageSetting2;
             loadTextPart(GPSPartsLayout.SP_DISTANCE, distanceSetting, distanceRect.Location,
-                new PointF(videoWidth / 2 - margneLR - lapImages[lapZoom].Width, (isMain ? videoHeight : videoWidth) / 5 + margneUD + distanceFont[pixelMode]),
+                new PointF(videoWidth / 2 - margneLR - lapImages[lapZoom].Width, videoHeight / 5 + margneUD + distanceFont[pixelMode]),
                 isMain ? prjData.rectDistanceImageDispFlg : prjData.rectDistanceImageDispFlg2, (int)(distanceRect.Height * 0.6), distanceFont[pixelMode], GPSPartsLayout.ST_DISTANCE);
 
             for (int i = 1; i < GPSPartsLayout.SP_COUNT; i++)

@@ -226,7 +226,8 @@ namespace GPSLoggerVideoLink3.Window
 			{
 				num2 = (int)(num2 * ((float)prjData.gpsRate2 / (float)prjData.gpsRate));
 
-				if (comboBox1.SelectedIndex > 0)
+				// Only while log 2 still has a lap here; its laps can run out before log 1's.
+				if (comboBox1.SelectedIndex > 0 && currentLap2 < prjData.sectorDataList2.Count)
 				{
 					int nStartSectorIndex = comboBox1.SelectedIndex - 1;
 					String[] lapData = (String[])prjData.sectorDataList[currentLap];
@@ -314,6 +315,9 @@ namespace GPSLoggerVideoLink3.Window
 				sellapDataList.Clear();
 				selgpsTrajectory.Clear();
 				selgpsTrajectory2.Clear();
+				// The start samples are taken again from the laps loaded below.
+				startGpsData = -1;
+				startGpsData2 = -1;
 				if (prjData.lapDataOutputList.Count > currentLap && GPSCommon.isTrue(((string[])prjData.lapDataOutputList[currentLap])[0]))
 				{
 					sellapDataList.Add(prjData.lapDataList[currentLap]);
@@ -495,8 +499,9 @@ namespace GPSLoggerVideoLink3.Window
 
 				// With a start sector chosen, the second lap is shifted by the two laps' values in
 				// column 33 + sector, so both laps line up at that sector. For example, 300 and
-				// 280 pull num2 back by 20. It is clamped at 0.
-				if (comboBox1.SelectedIndex > 0)
+				// 280 pull num2 back by 20. It is clamped at 0. Log 2's laps can run out before
+				// log 1's, and then there is nothing to line up.
+				if (comboBox1.SelectedIndex > 0 && currentLap2 < prjData.sectorDataList2.Count)
 				{
 					int nStartSectorIndex = comboBox1.SelectedIndex - 1;
 					String[] lapData = (String[])prjData.sectorDataList[currentLap];
@@ -732,7 +737,10 @@ namespace GPSLoggerVideoLink3.Window
 					// first interval is cut by the line-crossing fraction.
 					dSpeed = double.Parse(array[7]) / (double)(3600 * gpsRate) - double.Parse(array[7]) / (double)(3600 * gpsRate) * controlLineCrossDistance;
 				}
-				dSpeed += double.Parse(array[7]) / (double)(3600 * gpsRate);
+				else
+				{
+					dSpeed += double.Parse(array[7]) / (double)(3600 * gpsRate);
+				}
 			}
 			string[] array3 = new string[]
 			{
@@ -845,7 +853,7 @@ namespace GPSLoggerVideoLink3.Window
 			}
 
 			// A start sector beyond the list falls back to the first entry.
-			if (prjData.startSector > sectorCount)
+			if (prjData.startSector >= comboBox1.Items.Count)
 			{
 				comboBox1.SelectedIndex = 0;
 			}

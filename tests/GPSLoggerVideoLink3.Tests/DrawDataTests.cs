@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using GPSLoggerVideoLink3.Common;
 using GPSLoggerVideoLink3.Data;
@@ -70,6 +72,38 @@ namespace GPSLoggerVideoLink3.Tests
                     Assert.InRange(pixel.X, xs[0] - 1, xs[0] + 1);
                     Assert.InRange(pixel.Y, ys[0] - 1, ys[0] + 1);
                 }
+            }
+        }
+
+        [Fact]
+        public void courseImage_isWrittenBackToItsFile()
+        {
+            string folder = TrackMaker.newFolder();
+            using (Bitmap red = new Bitmap(1200, 1100))
+            {
+                using (Graphics g = Graphics.FromImage(red))
+                {
+                    g.Clear(Color.Red);
+                }
+                red.Save(Path.Combine(folder, "SampImag.jpg"), ImageFormat.Jpeg);
+            }
+            string current = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = folder;
+                new PrintOut_Course().FromImageImage();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+
+            // The first 1000 by 1000 pixels are cleared to white.
+            using (Bitmap written = new Bitmap(Path.Combine(folder, "SampImag.jpg")))
+            {
+                Assert.Equal(new Size(1200, 1100), written.Size);
+                Assert.True(written.GetPixel(500, 500).G > 200);
+                Assert.True(written.GetPixel(1100, 500).G < 50);
             }
         }
 

@@ -58,10 +58,13 @@ namespace GPSLoggerVideoLink3.Tests
             MainWindow window = new MainWindow();
             window.Show();
             window.openGpsLog(TrackMaker.writeLog(folder, "log1.txt", 100, -0.3), true);
-            // Log 2 is driven slower: its sector line comes more samples into the lap.
-            window.openGpsLog(TrackMaker.writeLog(folder, "log2.txt", 110, -0.5, 0.8), false);
+            // Log 2 is driven slower: its sector line comes more samples into the lap. It has one
+            // lap, log 1 three.
+            window.openGpsLog(TrackMaker.writeLog(folder, "log2.txt", 45, -0.5, 0.8), false);
             TrackMaker.clickLine(window, 0);
             TrackMaker.clickLine(window, Math.PI);
+            // A start sector past the graph's list falls back to its first entry.
+            window.prjData.startSector = 2;
             GPSGraphWindow graph = window.openGraph();
             ComboBox sectors = Reach.field<ComboBox>(graph, "comboBox1");
 
@@ -74,6 +77,14 @@ namespace GPSLoggerVideoLink3.Tests
             GPSGraphTrackCtrl track = Reach.field<GPSGraphTrackCtrl>(graph, "gpsGraphTrackCtrl1");
             Assert.Equal(sector1, track.markPoint);
             Assert.Equal(sector2, track.markPoint2);
+
+            // Playing on into log 1's second lap, log 2 has no lap left to line up.
+            graph.noticePosition2graph(graph.selgpsTrajectory2.Count - 6);
+            play(graph, "radioButton2", 800);
+            play(graph, "radioButton2", 800);
+            play(graph, "radioButton2", 200);
+            Assert.Equal(1, graph.currentLap);
+            Assert.Empty(graph.selgpsTrajectory2);
             graph.Close();
             window.Close();
         }
@@ -112,6 +123,8 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Equal(0, graph.currentLap);
             play(graph, "radioButton2", 800);
             Assert.Equal(1, graph.currentLap);
+            // The shown distance is counted from the new lap's first sample.
+            Assert.Equal(int.Parse(((string[])window.prjData.lapDataList[1])[9]), Reach.field<int>(graph, "startGpsData"));
             graph.Close();
             window.Close();
         }

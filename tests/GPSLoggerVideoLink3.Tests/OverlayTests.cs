@@ -144,6 +144,13 @@ namespace GPSLoggerVideoLink3.Tests
             MainWindow window = projectWithVideos();
             setVideo(window.prjData.videoInfo1_sub, "sub1.mp4");
             window.prjData.rectSubCameraImageMirrorDispFlg = true;
+            // The overlay starts 3 s before each video's position, or at its start.
+            window.prjData.superimposeTiming = 3;
+            window.prjData.videoInfo1.videoCurrentPosition = 1;
+            window.prjData.videoInfo1_sub.videoCurrentPosition = 2;
+            // Video 2 alone makes its sub video the main picture.
+            setVideo(window.prjData.videoInfo2_sub, "sub2.mp4");
+            window.prjData.rectSubCameraImageChangeMainFlg2 = true;
 
             write(window);
 
@@ -156,6 +163,30 @@ namespace GPSLoggerVideoLink3.Tests
             Assert.Contains("sub1.mp4", subScript);
             Assert.Contains("FlipHorizontal()", subScript);
             Assert.DoesNotContain("FlipHorizontal()", read("linkinfo_main_sub1.avs"));
+            Assert.Contains("Trim(0,", subScript);
+            Assert.Contains("sub2.mp4", read("linkinfo_sub_sub1.avs"));
+            Assert.Contains("video2.mp4", read("linkinfo_sub_sub2.avs"));
+            window.Close();
+        }
+
+        [Fact]
+        public void create_titleImageTakesTheSizeOfItsOwnSide()
+        {
+            MainWindow window = projectWithVideos();
+            string title = Path.Combine(TrackMaker.newFolder(), "title.png");
+            using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(50, 30))
+            {
+                image.Save(title);
+            }
+            window.prjData.imagePath = title;
+            window.prjData.imagePath2 = title;
+            window.prjData.rectImage = new System.Drawing.RectangleF(100, 100, 200, 120);
+            window.prjData.rectImage2 = new System.Drawing.RectangleF(100, 100, 80, 40);
+
+            write(window);
+
+            Assert.Equal(new System.Drawing.Size(200, 120), readTemporary("linkinfo_main.tmp").titleImage.Size);
+            Assert.Equal(new System.Drawing.Size(80, 40), readTemporary("linkinfo_sub.tmp").titleImage.Size);
             window.Close();
         }
 
