@@ -39,7 +39,7 @@ namespace GPSLoggerVideoLink3.Window
 
 		private int drawMaxY;
 
-		private double dSpeed;
+		private double lapDistance;
 
 		private int eventStartPlayPoint;
 
@@ -219,12 +219,12 @@ namespace GPSLoggerVideoLink3.Window
 
 		private void OnChanged(object s, EventArgs e, bool isDrawTrajectory)
 		{
-			int num = PlayPoint;
-			int num2 = PlayPoint;
+			int playPoint = PlayPoint;
+			int playPoint2 = PlayPoint;
 
 			if (prjData.gpsRate2 != 0)
 			{
-				num2 = (int)(num2 * ((float)prjData.gpsRate2 / (float)prjData.gpsRate));
+				playPoint2 = (int)(playPoint2 * ((float)prjData.gpsRate2 / prjData.gpsRate));
 
 				// Only while log 2 still has a lap here; its laps can run out before log 1's.
 				if (comboBox1.SelectedIndex > 0 && currentLap2 < prjData.sectorDataList2.Count)
@@ -236,11 +236,11 @@ namespace GPSLoggerVideoLink3.Window
 					int nTime2 = int.Parse(lapData2[33 + nStartSectorIndex]);
 					int nGapTime = nTime - nTime2;
 
-					num2 -= nGapTime;
+					playPoint2 -= nGapTime;
 
-					if (num2 < 0)
+					if (playPoint2 < 0)
 					{
-						num2 = 0;
+						playPoint2 = 0;
 					}
 				}
 			}
@@ -252,14 +252,14 @@ namespace GPSLoggerVideoLink3.Window
 				// Rebasing here keeps the next tick from snapping back to the old position.
 				eventStartPlayPoint = PlayPoint;
 				startDt = DateTime.Now;
-				gpsGraphSpeedChartCtrl21.initSpeedCtrl(num, num2);
-				gpsGraphGSensorCtrl1.darwLine(num, num2, isDrawTrajectory);
-				gpsGraphTrackCtrl1.drawGpsMapData(num, num2);
-				dispInfo(num, num2);
+				gpsGraphSpeedChartCtrl21.initSpeedCtrl(playPoint, playPoint2);
+				gpsGraphGSensorCtrl1.darwLine(playPoint, playPoint2, isDrawTrajectory);
+				gpsGraphTrackCtrl1.drawGpsMapData(playPoint, playPoint2);
+				dispInfo(playPoint, playPoint2);
 			}
 			else
 			{
-				gpsGraphGSensorCtrl1.darwLine(num, num2, isDrawTrajectory);
+				gpsGraphGSensorCtrl1.darwLine(playPoint, playPoint2, isDrawTrajectory);
 			}
 		}
 
@@ -330,103 +330,102 @@ namespace GPSLoggerVideoLink3.Window
 				{
 					sellapDataList.Add(prjData.lapDataList2[currentLap2]);
 				}
-				// Rows stay zero when there is no second lap, so flag2 stays false.
-				int[,] array = new int[4, 2];
+				// Rows stay zero when there is no second lap, so isReading2 stays false.
+				int[,] lapRange = new int[4, 2];
 				for (int k = 0; k < sellapDataList.Count; k++)
 				{
-					string[] array2 = (string[])sellapDataList[k];
+					string[] lapData = (string[])sellapDataList[k];
 					// Columns 9 and 10 are the lap's first and last sample index, and both are
 					// inclusive. A last index of 0 means the lap is skipped.
-					array[k, 0] = int.Parse(array2[9]);
-					array[k, 1] = int.Parse(array2[10]);
+					lapRange[k, 0] = int.Parse(lapData[9]);
+					lapRange[k, 1] = int.Parse(lapData[10]);
 				}
-				bool flag = false;
-				bool flag2 = false;
-				int num = 0;
-				int num2 = 0;
-				if (array[0, 1] != 0)
+				bool isReading = false;
+				bool isReading2 = false;
+				int gpsIndex = 0;
+				int gpsIndex2 = 0;
+				if (lapRange[0, 1] != 0)
 				{
-					num = array[0, 0];
-					flag = true;
+					gpsIndex = lapRange[0, 0];
+					isReading = true;
 				}
-				if (array[1, 1] != 0)
+				if (lapRange[1, 1] != 0)
 				{
-					num2 = array[1, 0];
-					flag2 = true;
+					gpsIndex2 = lapRange[1, 0];
+					isReading2 = true;
 				}
 				do
 				{
-					if (flag && array[0, 1] < num)
+					if (isReading && lapRange[0, 1] < gpsIndex)
 					{
-						flag = false;
+						isReading = false;
 					}
-					if (flag2 && array[1, 1] < num2)
+					if (isReading2 && lapRange[1, 1] < gpsIndex2)
 					{
-						flag2 = false;
+						isReading2 = false;
 					}
-					if (flag)
+					if (isReading)
 					{
-						string[] array3 = (string[])prjData.gpsTrajectory[num];
-						int num3 = 0;
-						int num4 = 0;
+						string[] gpsData = (string[])prjData.gpsTrajectory[gpsIndex];
+						int mapX = 0;
+						int mapY = 0;
 						// A sample with no coordinates counts as (0, 0) in the map bounds.
-						if (array3[13] != null && array3[14] != null)
+						if (gpsData[13] != null && gpsData[14] != null)
 						{
-							num3 = int.Parse(array3[13]);
-							num4 = int.Parse(array3[14]);
+							mapX = int.Parse(gpsData[13]);
+							mapY = int.Parse(gpsData[14]);
 						}
 						// The bounds use only the first log and are never reset, so they grow
 						// across laps.
-						if (drawMaxX < num3)
+						if (drawMaxX < mapX)
 						{
-							drawMaxX = num3;
+							drawMaxX = mapX;
 						}
-						if (drawMaxY < num4)
+						if (drawMaxY < mapY)
 						{
-							drawMaxY = num4;
+							drawMaxY = mapY;
 						}
-						if (drawMinX > num3)
+						if (drawMinX > mapX)
 						{
-							drawMinX = num3;
+							drawMinX = mapX;
 						}
-						if (drawMinY > num4)
+						if (drawMinY > mapY)
 						{
-							drawMinY = num4;
+							drawMinY = mapY;
 						}
-						selgpsTrajectory.Add(prjData.gpsTrajectory[num]);
+						selgpsTrajectory.Add(prjData.gpsTrajectory[gpsIndex]);
 						if (startGpsData == -1)
 						{
-							startGpsData = num;
+							startGpsData = gpsIndex;
 						}
-						string[] array4 = (string[])prjData.gpsTrajectory[num];
 						// Column 7 is speed in knots, and 1.852 converts it to km/h.
-						maxSpeed = getmaxSpeed(float.Parse(array4[7]) * 1.852f);
-						num++;
+						maxSpeed = getmaxSpeed(float.Parse(gpsData[7]) * 1.852f);
+						gpsIndex++;
 					}
-					if (flag2)
+					if (isReading2)
 					{
-						selgpsTrajectory2.Add(prjData.gpsTrajectory2[num2]);
+						selgpsTrajectory2.Add(prjData.gpsTrajectory2[gpsIndex2]);
 						if (startGpsData2 == -1)
 						{
-							startGpsData2 = num2;
+							startGpsData2 = gpsIndex2;
 						}
-						string[] array5 = (string[])prjData.gpsTrajectory2[num2];
-						maxSpeed = getmaxSpeed(float.Parse(array5[7]) * 1.852f);
-						num2++;
+						string[] gpsData2 = (string[])prjData.gpsTrajectory2[gpsIndex2];
+						maxSpeed = getmaxSpeed(float.Parse(gpsData2[7]) * 1.852f);
+						gpsIndex2++;
 					}
 				}
-				while (flag || flag2);
+				while (isReading || isReading2);
 				gpsGraphSpeedChartCtrl21.gpsRate1 = prjData.gpsRate;
 				gpsGraphSpeedChartCtrl21.gpsRate2 = prjData.gpsRate2;
 				gpsGraphSpeedChartCtrl21.setSelectedDataLists(selgpsTrajectory, selgpsTrajectory2, sellapDataList);
 				// The axis top is rounded to a multiple of 50 at or above the peak. For example,
 				// 183 becomes 200, and 120 becomes 200 - 50 = 150.
-				float num5 = (float)(Math.Round((double)((maxSpeed + 50f) / 100f)) * 100.0);
-				if (num5 - maxSpeed > 50f)
+				float speedAxisMax = (float)(Math.Round((maxSpeed + 50f) / 100f) * 100.0);
+				if (speedAxisMax - maxSpeed > 50f)
 				{
-					num5 -= 50f;
+					speedAxisMax -= 50f;
 				}
-				gpsGraphSpeedChartCtrl21.maxSpeed = num5;
+				gpsGraphSpeedChartCtrl21.maxSpeed = speedAxisMax;
 				gpsGraphGSensorCtrl1.selgpsTrajectory = selgpsTrajectory;
 				gpsGraphGSensorCtrl1.selgpsTrajectory2 = selgpsTrajectory2;
 				gpsGraphGSensorCtrl1.sellapDataList = sellapDataList;
@@ -486,21 +485,21 @@ namespace GPSLoggerVideoLink3.Window
 			// The shown position comes from wall-clock time since startDt, not from counting
 			// ticks. For example, 2000 ms at x2 with gpsRate 10 gives 2000 * 2 * 10 / 1000 = 40
 			// samples past eventStartPlayPoint.
-			int num = (int)(timeSpan.TotalMilliseconds * playRate * (double)prjData.gpsRate / 1000.0);
-			int num2 = (int)(timeSpan.TotalMilliseconds * playRate * (double)prjData.gpsRate2 / 1000.0);
+			int playPoint = (int)(timeSpan.TotalMilliseconds * playRate * prjData.gpsRate / 1000.0);
+			int playPoint2 = (int)(timeSpan.TotalMilliseconds * playRate * prjData.gpsRate2 / 1000.0);
 
-			num += eventStartPlayPoint;
+			playPoint += eventStartPlayPoint;
 
 			if (prjData.gpsRate2 != 0)
 			{
 				// PlayPoint counts samples of the first log, so the second log's start is rescaled
 				// by the rate ratio. For example, point 100 at 10 Hz against 20 Hz becomes 200.
-				num2 += (int)(eventStartPlayPoint * ((float)prjData.gpsRate2 / (float)prjData.gpsRate));
+				playPoint2 += (int)(eventStartPlayPoint * ((float)prjData.gpsRate2 / prjData.gpsRate));
 
 				// With a start sector chosen, the second lap is shifted by the two laps' values in
 				// column 33 + sector, so both laps line up at that sector. For example, 300 and
-				// 280 pull num2 back by 20. It is clamped at 0. Log 2's laps can run out before
-				// log 1's, and then there is nothing to line up.
+				// 280 pull playPoint2 back by 20. It is clamped at 0. Log 2's laps can run out
+				// before log 1's, and then there is nothing to line up.
 				if (comboBox1.SelectedIndex > 0 && currentLap2 < prjData.sectorDataList2.Count)
 				{
 					int nStartSectorIndex = comboBox1.SelectedIndex - 1;
@@ -510,36 +509,36 @@ namespace GPSLoggerVideoLink3.Window
 					int nTime2 = int.Parse(lapData2[33 + nStartSectorIndex]);
 					int nGapTime = nTime - nTime2;
 
-					num2 -= nGapTime;
+					playPoint2 -= nGapTime;
 
-					if (num2 < 0)
+					if (playPoint2 < 0)
 					{
-						num2 = 0;
+						playPoint2 = 0;
 					}
 				}
 			}
 			else
 			{
-				// gpsRate2 is zero here, so num2 is still 0 from above and simply follows the
-				// first log's start point.
-				num2 += eventStartPlayPoint;
+				// gpsRate2 is zero here, so playPoint2 is still 0 from above and simply follows
+				// the first log's start point.
+				playPoint2 += eventStartPlayPoint;
 			}
 
-			gpsGraphSpeedChartCtrl21.initSpeedCtrl(num, num2);
-			gpsGraphGSensorCtrl1.darwLine(num, num2);
-			gpsGraphTrackCtrl1.drawGpsMapData(num, num2);
-			dispInfo(num, num2);
-			// PlayPoint follows the time-based num that is shown, so the end of the lap and the
-			// rebase on pause, resume or a speed change use the position shown. Playback runs
+			gpsGraphSpeedChartCtrl21.initSpeedCtrl(playPoint, playPoint2);
+			gpsGraphGSensorCtrl1.darwLine(playPoint, playPoint2);
+			gpsGraphTrackCtrl1.drawGpsMapData(playPoint, playPoint2);
+			dispInfo(playPoint, playPoint2);
+			// PlayPoint follows the time-based playPoint that is shown, so the end of the lap and
+			// the rebase on pause, resume or a speed change use the position shown. Playback runs
 			// until both trajectories are passed.
-			PlayPoint = num;
+			PlayPoint = playPoint;
 			if (PlayPoint <= selgpsTrajectory.Count || PlayPoint <= selgpsTrajectory2.Count)
 			{
 				return;
 			}
 			PlayPoint = 0;
 			// The final position is drawn before stopping.
-			gpsGraphGSensorCtrl1.darwLine(num, num2);
+			gpsGraphGSensorCtrl1.darwLine(playPoint, playPoint2);
 			button2.Image = Resources.start;
 			isPlaying = false;
 			mTimer.Stop();
@@ -673,38 +672,38 @@ namespace GPSLoggerVideoLink3.Window
 		{
 			if (selgpsTrajectory.Count > 0)
 			{
-				string[] array = editDispInfo(selgpsTrajectory, PlayPoint, prjData.gpsTrajectory, startGpsData, (String[])sellapDataList[0], prjData.gpsRate, prjData.isExistsFormationLap);
+				string[] info = editDispInfo(selgpsTrajectory, PlayPoint, prjData.gpsTrajectory, startGpsData, (String[])sellapDataList[0], prjData.gpsRate, prjData.isExistsFormationLap);
 				// A blank speed string means no sample has been reached yet, so the labels keep
 				// their previous text.
-				if (array[0].Length > 0)
+				if (info[0].Length > 0)
 				{
-					label1.Text = array[0];
-					label3.Text = array[1];
-					label5.Text = array[2];
-					label7.Text = array[3];
+					label1.Text = info[0];
+					label3.Text = info[1];
+					label5.Text = info[2];
+					label7.Text = info[3];
 				}
 			}
 			if (selgpsTrajectory2.Count > 0)
 			{
 				// A non-empty second trajectory exists only when setdata added a second lap, so
 				// index 1 is present.
-				string[] array2 = editDispInfo(selgpsTrajectory2, PlayPoint2, prjData.gpsTrajectory2, startGpsData2, (String[])sellapDataList[1], prjData.gpsRate2, prjData.isExistsFormationLap2);
-				if (array2[0].Length > 0)
+				string[] info2 = editDispInfo(selgpsTrajectory2, PlayPoint2, prjData.gpsTrajectory2, startGpsData2, (String[])sellapDataList[1], prjData.gpsRate2, prjData.isExistsFormationLap2);
+				if (info2[0].Length > 0)
 				{
-					label2.Text = array2[0];
-					label4.Text = array2[1];
-					label6.Text = array2[2];
-					label8.Text = array2[3];
+					label2.Text = info2[0];
+					label4.Text = info2[1];
+					label6.Text = info2[2];
+					label8.Text = info2[3];
 				}
 			}
 		}
 
 		private string[] editDispInfo(ArrayList gpsDataList, int CurrentPlayPoint, ArrayList gpsTrajectory, int startPos, string[] sellapData, int gpsRate, bool isExistsFormationLap)
 		{
-			string[] array = null;
-			string[] array2 = null;
+			string[] previousData = null;
+			string[] currentData = null;
 			// The distance is summed again from the lap start on every call. If CurrentPlayPoint
-			// is 0 or less, array stays null and blank strings are returned.
+			// is 0 or less, previousData stays null and blank strings are returned.
 			for (int i = 0; i < CurrentPlayPoint; i++)
 			{
 				if (gpsDataList.Count <= i)
@@ -713,8 +712,8 @@ namespace GPSLoggerVideoLink3.Window
 				}
 				// startPos + i - 1 is the sample before the current one. At i == 0 it is the
 				// sample just before the lap start, so startPos must be at least 1.
-				array = (string[])gpsTrajectory[startPos + i - 1];
-				array2 = (string[])gpsDataList[i];
+				previousData = (string[])gpsTrajectory[startPos + i - 1];
+				currentData = (string[])gpsDataList[i];
 				if (i == 0)
 				{
 					DPoint dPoint;
@@ -731,29 +730,29 @@ namespace GPSLoggerVideoLink3.Window
 						dPoint = new DPoint(prjData.controlLineInfo.gpsPointStartX, prjData.controlLineInfo.gpsPointStartY);
 						dPoint2 = new DPoint(prjData.controlLineInfo.gpsPointEndX, prjData.controlLineInfo.gpsPointEndY);
 					}
-					double controlLineCrossDistance = GPSAnalyze.getControlLineCrossDistance(dPoint, dPoint2, array, array2);
+					double controlLineCrossDistance = GPSAnalyze.getControlLineCrossDistance(dPoint, dPoint2, previousData, currentData);
 					// Speed in knots divided by 3600 * gpsRate is nautical miles per sample. For
 					// example, 100 knots at 10 Hz gives about 0.00278 nmi, roughly 5.1 m. The
 					// first interval is cut by the line-crossing fraction.
-					dSpeed = double.Parse(array[7]) / (double)(3600 * gpsRate) - double.Parse(array[7]) / (double)(3600 * gpsRate) * controlLineCrossDistance;
+					lapDistance = double.Parse(previousData[7]) / (3600 * gpsRate) - double.Parse(previousData[7]) / (3600 * gpsRate) * controlLineCrossDistance;
 				}
 				else
 				{
-					dSpeed += double.Parse(array[7]) / (double)(3600 * gpsRate);
+					lapDistance += double.Parse(previousData[7]) / (3600 * gpsRate);
 				}
 			}
-			string[] array3 = new string[]
+			string[] info = new string[]
 			{
 				"",
 				"",
 				"",
 				""
 			};
-			if (array != null)
+			if (previousData != null)
 			{
-				array3[0] = ((int)(float.Parse(array2[7]) * 1.852f)).ToString().PadLeft(4) + "km/h";
+				info[0] = ((int)(float.Parse(currentData[7]) * 1.852f)).ToString().PadLeft(4) + "km/h";
 				// 1.852 * 1000 converts the summed nautical miles to metres.
-				array3[1] = ((int)Math.Round(dSpeed * 1.852 * 1000.0, 0, MidpointRounding.AwayFromZero)).ToString().PadLeft(6) + "m";
+				info[1] = ((int)Math.Round(lapDistance * 1.852 * 1000.0, 0, MidpointRounding.AwayFromZero)).ToString().PadLeft(6) + "m";
 				int nLapadjust = 0;
 				// With no formation lap recorded, the lap number from column 3 is shown plus one.
 				if (!isExistsFormationLap)
@@ -761,10 +760,10 @@ namespace GPSLoggerVideoLink3.Window
 					nLapadjust = 1;
 				}
 
-				array3[2] = "LAP:" + (int.Parse(sellapData[3]) + nLapadjust).ToString();
-				array3[3] = sellapData[6];
+				info[2] = "LAP:" + (int.Parse(sellapData[3]) + nLapadjust).ToString();
+				info[3] = sellapData[6];
 			}
-			return array3;
+			return info;
 		}
 		public void noticePosition2graph(int pos)
 		{
