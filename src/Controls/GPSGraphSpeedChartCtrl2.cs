@@ -439,7 +439,7 @@ namespace GPSLoggerVideoLink3.Controls
                 // because speed is divided by 3600 times the rate per sample.
                 bool loop1 = false;
                 bool loop2 = false;
-                decimal cal;
+                decimal metres;
                 decimal total = 0;
                 decimal total2 = 0;
                 int index = 0;
@@ -449,7 +449,7 @@ namespace GPSLoggerVideoLink3.Controls
 
                 float before = 0;
                 float before2 = 0;
-                float snd2 = 0;
+                float sampleSpeed2 = 0;
                 bool find = false;
                 if (ZoomPar[0, 1] != 0)
                 {
@@ -507,11 +507,11 @@ namespace GPSLoggerVideoLink3.Controls
                         for (int i = index2; i < selgpsTrajectory2.Count; i++)
                         {
                             index2 = i;
-                            snd2 = float.Parse(((string[])selgpsTrajectory2[i])[7]) * 1.852f;
+                            sampleSpeed2 = float.Parse(((string[])selgpsTrajectory2[i])[7]) * 1.852f;
                             if (index2 == 0)
                             {
-                                total2 += (decimal)(snd2 / (3600 * this.gpsRate2));
-                                before2 = snd2;
+                                total2 += (decimal)(sampleSpeed2 / (3600 * this.gpsRate2));
+                                before2 = sampleSpeed2;
                                 index2 = 1;
                                 if (index2 == backupPlayPoint)
                                 {
@@ -523,7 +523,7 @@ namespace GPSLoggerVideoLink3.Controls
                             {
                                 if (selgpsTrajectory.Count <= selgpsTrajectory2.Count)
                                 {
-                                    if (total < total2 + (decimal)(snd2 / (3600 * this.gpsRate2)))
+                                    if (total < total2 + (decimal)(sampleSpeed2 / (3600 * this.gpsRate2)))
                                     {
                                         if (index2 == backupPlayPoint && backupPlayPoint == selgpsTrajectory2.Count - 1)
                                         {
@@ -533,8 +533,8 @@ namespace GPSLoggerVideoLink3.Controls
                                     }
                                     else
                                     {
-                                        total2 += (decimal)(snd2 / (3600 * this.gpsRate2));
-                                        before2 = snd2;
+                                        total2 += (decimal)(sampleSpeed2 / (3600 * this.gpsRate2));
+                                        before2 = sampleSpeed2;
                                         if (index2 == backupPlayPoint || (index2 == backupPlayPoint && backupPlayPoint == selgpsTrajectory2.Count - 1))
                                             find = true;
                                     }
@@ -544,11 +544,11 @@ namespace GPSLoggerVideoLink3.Controls
                                 {
                                     if (total < total2)
                                     {
-                                        before2 = snd2;
+                                        before2 = sampleSpeed2;
                                         find = true;
                                         break;
                                     }
-                                    if (total < total2 + (decimal)(snd2 / (3600 * this.gpsRate2)))
+                                    if (total < total2 + (decimal)(sampleSpeed2 / (3600 * this.gpsRate2)))
                                     {
                                         if (index2 == backupPlayPoint && backupPlayPoint == selgpsTrajectory2.Count - 1)
                                             find = true;
@@ -556,8 +556,8 @@ namespace GPSLoggerVideoLink3.Controls
                                     }
                                     else
                                     {
-                                        total2 += (decimal)(snd2 / (3600 * this.gpsRate2));
-                                        before2 = snd2;
+                                        total2 += (decimal)(sampleSpeed2 / (3600 * this.gpsRate2));
+                                        before2 = sampleSpeed2;
                                         if (index2 == backupPlayPoint || (index2 == backupPlayPoint && backupPlayPoint == selgpsTrajectory2.Count - 1))
                                             find = true;
                                     }
@@ -630,10 +630,10 @@ namespace GPSLoggerVideoLink3.Controls
 
                     // Column 0 is track 1's cumulative distance in whole metres, floored. Example:
                     // 0.01234 km → 12.
-                    cal = total;
-                    cal *= 1000;
-                    cal = Math.Floor(cal);
-                    row[0] = cal;
+                    metres = total;
+                    metres *= 1000;
+                    metres = Math.Floor(metres);
+                    row[0] = metres;
                     row[5] = maxSpeed;
                     ds.Tables[0].Rows.Add(row);
 
@@ -675,14 +675,14 @@ namespace GPSLoggerVideoLink3.Controls
             graphics.DrawLine(pen, point, point2);
             graphics.DrawLine(pen, point, point3);
 
-            int num = point.Y - point3.Y;
+            int plotHeight = point.Y - point3.Y;
             // Draws 16 horizontal grid lines. Integer division can leave the top line up to 15 px
             // below the axis top.
-            int num2 = num / 0x10;
+            int gridStep = plotHeight / 16;
 
-            for (int i = 1; i <= 0x10; i++)
+            for (int i = 1; i <= 16; i++)
             {
-                graphics.DrawLine(pen, point.X, point.Y - (num2 * i), point2.X, point2.Y - (num2 * i));
+                graphics.DrawLine(pen, point.X, point.Y - (gridStep * i), point2.X, point2.Y - (gridStep * i));
             }
 
             Pen PlayPen = new Pen(Color.Red);
@@ -712,28 +712,28 @@ namespace GPSLoggerVideoLink3.Controls
                 }
             }
 
-            int num3 = point2.X - point.X;
+            int plotWidth = point2.X - point.X;
             // zoom_Percent_5 (10) is used here as the number of vertical grid columns and labels,
             // and as the distance labels' x offset. Changing that zoom step changes the grid too.
-            num2 = num3 / zoom_Percent_5;
+            gridStep = plotWidth / zoom_Percent_5;
             Font font = new Font("MS UI Gothic", 8f, FontStyle.Regular);
             Brush brush = new SolidBrush(Color.Black);
             for (int i = 1; i <= zoom_Percent_5; i++)
             {
-                graphics.DrawLine(pen, point.X + (num2 * i), point.Y, point3.X + (num2 * i), point3.Y);
+                graphics.DrawLine(pen, point.X + (gridStep * i), point.Y, point3.X + (gridStep * i), point3.Y);
 
                 if (isDistance)
                 {
                     // Distance labels, in metres, at each tenth of the window.
                     string dTime = ((int)(periodStart + (this.ViewSize / 10f * i))).ToString();
-                    graphics.DrawString(dTime + "m", font, brush, (float)((point.X + (num2 * i)) - zoom_Percent_5), (float)(point.Y + 6));
+                    graphics.DrawString(dTime + "m", font, brush, (float)((point.X + (gridStep * i)) - zoom_Percent_5), (float)(point.Y + 6));
                 }
                 else
                 {
                     // Rows are samples in time mode, so the row is divided by gpsRate1.
                     TimeSpan ts = new TimeSpan(0, 0, (int)((periodStart + (this.ViewSize / 10f * i)) / gpsRate1));
                     string dTime = (ts).ToString(@"hh\:mm\:ss");
-                    graphics.DrawString(dTime, font, brush, (float)((point.X + (num2 * i)) - 15), (float)(point.Y + 6));
+                    graphics.DrawString(dTime, font, brush, (float)((point.X + (gridStep * i)) - 15), (float)(point.Y + 6));
                 }
             }
             font.Dispose();
@@ -747,14 +747,14 @@ namespace GPSLoggerVideoLink3.Controls
 
             for (int i = this.periodStart; i < this.periodEnd; i++)
             {
-                object[] objArray = set.Tables[0].Rows[i].ItemArray;
-                if (!System.DBNull.Value.Equals(objArray[1]))
+                object[] cells = set.Tables[0].Rows[i].ItemArray;
+                if (!System.DBNull.Value.Equals(cells[1]))
                 {
-                    double num6 = (double)objArray[1];
-                    double num7 = 0.0;
-                    if (!System.DBNull.Value.Equals(objArray[2]))
+                    double speed1 = (double)cells[1];
+                    double speed2 = 0.0;
+                    if (!System.DBNull.Value.Equals(cells[2]))
                     {
-                        num7 = (double)objArray[2];
+                        speed2 = (double)cells[2];
                     }
 
                     // The window's first row only sets the start of the line; no segment is drawn
@@ -765,57 +765,53 @@ namespace GPSLoggerVideoLink3.Controls
                         // A speed equal to maxSpeed reaches the top of the plot, so maxSpeed must
                         // be above zero before drawing. Example: plot height 200, speed 50,
                         // maxSpeed 100 → 100 px above the baseline.
-                        chartBeforeY = point.Y - (int)((num * num6) / ((double)this.maxSpeed));
-                        if (!System.DBNull.Value.Equals(objArray[1]))
+                        chartBeforeY = point.Y - (int)((plotHeight * speed1) / this.maxSpeed);
+                        if (!System.DBNull.Value.Equals(cells[1]))
                         {
                             chartBefore2X = point.X;
-                            chartBefore2Y = point.Y - (int)((num * num7) / ((double)this.maxSpeed));
+                            chartBefore2Y = point.Y - (int)((plotHeight * speed2) / this.maxSpeed);
                         }
                         continue;
                     }
-                    int x = point.Y - (int)((num * num6) / ((double)this.maxSpeed));
+                    int chartY = point.Y - (int)((plotHeight * speed1) / this.maxSpeed);
                     // x grows with drawIndex, not with i, so the window always starts at the left
                     // edge whatever periodStart is.
-                    int chartX = point.X + (int)(((float)num3 * drawIndex) / ViewSize);
+                    int chartX = point.X + (int)(((float)plotWidth * drawIndex) / ViewSize);
 
-                    int y = 0;
+                    int chartY2 = 0;
                     int chartX2 = 0;
-                    if (!System.DBNull.Value.Equals(objArray[2]))
+                    if (!System.DBNull.Value.Equals(cells[2]))
                     {
-                        y = point.Y - (int)((num * num7) / ((double)this.maxSpeed));
-                        chartX2 = point.X + (int)(((float)num3 * drawIndex) / ViewSize);
+                        chartY2 = point.Y - (int)((plotHeight * speed2) / this.maxSpeed);
+                        chartX2 = point.X + (int)(((float)plotWidth * drawIndex) / ViewSize);
                     }
                     drawIndex++;
-                    graphics.DrawLine(PlayPen, chartBeforeX, chartBeforeY, chartX, x);
+                    graphics.DrawLine(PlayPen, chartBeforeX, chartBeforeY, chartX, chartY);
                     // A value in column 3 marks track 1's play row, drawn as a black vertical line
                     // plus a red dot.
-                    if (!System.DBNull.Value.Equals(objArray[3]))
+                    if (!System.DBNull.Value.Equals(cells[3]))
                     {
                         Pen pen3 = new Pen(Color.Black);
                         graphics.DrawLine(pen3, chartX, point.Y, chartX, point3.Y);
                         pen3.Dispose();
-                        Pen pen5 = new Pen(Color.Red);
-                        graphics.FillEllipse(Brushes.Red, (int)(chartX - 4), (int)(x - 4), 8, 8);
-                        pen5.Dispose();
+                        graphics.FillEllipse(Brushes.Red, chartX - 4, chartY - 4, 8, 8);
                     }
-                    if (!System.DBNull.Value.Equals(objArray[2]))
+                    if (!System.DBNull.Value.Equals(cells[2]))
                     {
-                        graphics.DrawLine(MovePen, chartBefore2X, chartBefore2Y, chartX2, y);
-                        if (!System.DBNull.Value.Equals(objArray[4]))
+                        graphics.DrawLine(MovePen, chartBefore2X, chartBefore2Y, chartX2, chartY2);
+                        if (!System.DBNull.Value.Equals(cells[4]))
                         {
-                            Pen pen4 = new Pen(Color.Green);
-                            graphics.FillEllipse(Brushes.Green, (int)(chartX2 - 4), (int)(y - 4), 8, 8);
-                            pen4.Dispose();
+                            graphics.FillEllipse(Brushes.Green, chartX2 - 4, chartY2 - 4, 8, 8);
                         }
                     }
                     chartBeforeX = chartX;
-                    chartBeforeY = x;
+                    chartBeforeY = chartY;
                     // Track 2's previous point moves only when the row has a value, so a gap is
                     // bridged by one segment.
-                    if (!System.DBNull.Value.Equals(objArray[2]))
+                    if (!System.DBNull.Value.Equals(cells[2]))
                     {
                         chartBefore2X = chartX2;
-                        chartBefore2Y = y;
+                        chartBefore2Y = chartY2;
                     }
                 }
             }
@@ -861,7 +857,7 @@ namespace GPSLoggerVideoLink3.Controls
                         break;
                 }
             }
-            return (this.RowMax * rate) / 0x64;
+            return (this.RowMax * rate) / 100;
         }
 
         private void GPSGraphSpeedChartCtrl2_Load(object sender, EventArgs e)
@@ -989,13 +985,13 @@ namespace GPSLoggerVideoLink3.Controls
 
             if (e.X > point.X && e.X < point2.X && e.Y > point3.Y && e.Y < point2.Y)
             {
-                int num = point2.X - point.X;
-                float num2 = ((float)(e.X - point.X)) / ((float)num);
-                int num3 = this.periodStart + ((int)((this.periodEnd - this.periodStart) * num2));
+                int plotWidth = point2.X - point.X;
+                float clickRate = (float)(e.X - point.X) / plotWidth;
+                int row = this.periodStart + ((int)((this.periodEnd - this.periodStart) * clickRate));
                 // Rows beyond a shorter mapping list leave the play point unchanged.
-                if (this.gpsMappingList.Length > num3)
+                if (this.gpsMappingList.Length > row)
                 {
-                    this.wPlayPoint = this.gpsMappingList[num3];
+                    this.wPlayPoint = this.gpsMappingList[row];
                 }
             }
             OnChange(e);
@@ -1062,10 +1058,10 @@ namespace GPSLoggerVideoLink3.Controls
             this.graphTypeRadioButtonDistance.Checked = true;
             this.graphTypeRadioButtonDistance.Font = new Font("MS UI Gothic", 9f, FontStyle.Bold, GraphicsUnit.Point, 128);
             this.graphTypeRadioButtonDistance.ForeColor = Color.Orange;
-            this.graphTypeRadioButtonDistance.Location = new Point(0x3a, 6);
+            this.graphTypeRadioButtonDistance.Location = new Point(58, 6);
             this.graphTypeRadioButtonDistance.Name = "graphTypeRadioButtonDistance";
-            this.graphTypeRadioButtonDistance.Size = new Size(0x64, 0x10);
-            this.graphTypeRadioButtonDistance.TabIndex = 0x13;
+            this.graphTypeRadioButtonDistance.Size = new Size(100, 16);
+            this.graphTypeRadioButtonDistance.TabIndex = 19;
             this.graphTypeRadioButtonDistance.TabStop = true;
             this.graphTypeRadioButtonDistance.Text = "radioButton2";
             this.graphTypeRadioButtonDistance.UseVisualStyleBackColor = true;
@@ -1076,20 +1072,20 @@ namespace GPSLoggerVideoLink3.Controls
             this.graphTypeRadioButtonTime.AutoSize = true;
             this.graphTypeRadioButtonTime.Font = new Font("MS UI Gothic", 9f, FontStyle.Bold, GraphicsUnit.Point, 128);
             this.graphTypeRadioButtonTime.ForeColor = Color.Orange;
-            this.graphTypeRadioButtonTime.Location = new Point(0x87, 6);
+            this.graphTypeRadioButtonTime.Location = new Point(135, 6);
             this.graphTypeRadioButtonTime.Name = "graphTypeRadioButtonTime";
-            this.graphTypeRadioButtonTime.Size = new Size(0x64, 0x10);
-            this.graphTypeRadioButtonTime.TabIndex = 0x12;
+            this.graphTypeRadioButtonTime.Size = new Size(100, 16);
+            this.graphTypeRadioButtonTime.TabIndex = 18;
             this.graphTypeRadioButtonTime.Text = "radioButton1";
             this.graphTypeRadioButtonTime.UseVisualStyleBackColor = true;
             // 
             // button7
             // 
             this.button7.ForeColor = Color.Black;
-            this.button7.Location = new Point(0x1d, 3);
+            this.button7.Location = new Point(29, 3);
             this.button7.Name = "button7";
-            this.button7.Size = new Size(0x17, 0x17);
-            this.button7.TabIndex = 0x11;
+            this.button7.Size = new Size(23, 23);
+            this.button7.TabIndex = 17;
             this.button7.Text = "-";
             this.button7.UseVisualStyleBackColor = true;
             this.button7.Click += new EventHandler(this.button7_Click);
@@ -1099,8 +1095,8 @@ namespace GPSLoggerVideoLink3.Controls
             this.button6.ForeColor = Color.Black;
             this.button6.Location = new Point(0, 3);
             this.button6.Name = "button6";
-            this.button6.Size = new Size(0x17, 0x17);
-            this.button6.TabIndex = 0x10;
+            this.button6.Size = new Size(23, 23);
+            this.button6.TabIndex = 16;
             this.button6.Text = "+";
             this.button6.UseVisualStyleBackColor = true;
             this.button6.Click += new EventHandler(this.button6_Click);
@@ -1111,10 +1107,10 @@ namespace GPSLoggerVideoLink3.Controls
             | AnchorStyles.Left) 
             | AnchorStyles.Right)));
             this.pictureBox1.BackColor = Color.White;
-            this.pictureBox1.Location = new Point(0, 0x1c);
+            this.pictureBox1.Location = new Point(0, 28);
             this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new Size(0x1b1, 0x89);
-            this.pictureBox1.TabIndex = 0x15;
+            this.pictureBox1.Size = new Size(433, 137);
+            this.pictureBox1.TabIndex = 21;
             this.pictureBox1.TabStop = false;
             this.pictureBox1.SizeChanged += new EventHandler(this.pictureBox1_SizeChanged);
             this.pictureBox1.MouseClick += new MouseEventHandler(this.pictureBox1_MouseClick);
@@ -1126,10 +1122,10 @@ namespace GPSLoggerVideoLink3.Controls
             this.label2.BackColor = Color.White;
             this.label2.Font = new Font("MS UI Gothic", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 128);
             this.label2.ForeColor = Color.Black;
-            this.label2.Location = new Point(2, 0x25);
+            this.label2.Location = new Point(2, 37);
             this.label2.Name = "label2";
             this.label2.Size = new Size(30, 11);
-            this.label2.TabIndex = 0x16;
+            this.label2.TabIndex = 22;
             this.label2.Text = "km/h";
             // 
             // labelMaxSpeed
@@ -1138,10 +1134,10 @@ namespace GPSLoggerVideoLink3.Controls
             this.labelMaxSpeed.BackColor = Color.White;
             this.labelMaxSpeed.Font = new Font("MS UI Gothic", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 128);
             this.labelMaxSpeed.ForeColor = Color.Black;
-            this.labelMaxSpeed.Location = new Point(3, 0x33);
+            this.labelMaxSpeed.Location = new Point(3, 51);
             this.labelMaxSpeed.Name = "labelMaxSpeed";
-            this.labelMaxSpeed.Size = new Size(0x17, 11);
-            this.labelMaxSpeed.TabIndex = 0x17;
+            this.labelMaxSpeed.Size = new Size(23, 11);
+            this.labelMaxSpeed.TabIndex = 23;
             this.labelMaxSpeed.Text = "300";
             // 
             // labelMinSpeed
@@ -1151,10 +1147,10 @@ namespace GPSLoggerVideoLink3.Controls
             this.labelMinSpeed.BackColor = Color.White;
             this.labelMinSpeed.Font = new Font("MS UI Gothic", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 128);
             this.labelMinSpeed.ForeColor = Color.Black;
-            this.labelMinSpeed.Location = new Point(12, 0x8b);
+            this.labelMinSpeed.Location = new Point(12, 139);
             this.labelMinSpeed.Name = "labelMinSpeed";
             this.labelMinSpeed.Size = new Size(11, 11);
-            this.labelMinSpeed.TabIndex = 0x18;
+            this.labelMinSpeed.TabIndex = 24;
             this.labelMinSpeed.Text = "0";
             // 
             // GPSGraphSpeedChartCtrl2
@@ -1170,7 +1166,7 @@ namespace GPSLoggerVideoLink3.Controls
             base.Controls.Add(this.button7);
             base.Controls.Add(this.button6);
             this.Name = "GPSGraphSpeedChartCtrl2";
-            base.Size = new Size(0x1b1, 0xa5);
+            base.Size = new Size(433, 165);
             this.Load += new EventHandler(this.GPSGraphSpeedChartCtrl2_Load);
             ((ISupportInitialize)(this.pictureBox1)).EndInit();
             base.ResumeLayout(false);
