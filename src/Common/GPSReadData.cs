@@ -193,9 +193,9 @@ namespace GPSLoggerVideoLink3.Common
                             {
                                 // Hashtable has no increment, so the count is removed and
                                 // re-added.
-                                int num = int.Parse(diffList[diffTime].ToString());
+                                int count = int.Parse(diffList[diffTime].ToString());
                                 diffList.Remove(diffTime);
-                                diffList.Add(diffTime, num + 1);
+                                diffList.Add(diffTime, count + 1);
                             }
                             else
                             {
@@ -211,12 +211,12 @@ namespace GPSLoggerVideoLink3.Common
             {
                 // Example: a most common gap of 0.2 s gives a rate of 1 / 0.2 = 5 rows per second.
                 // On a tie, the key kept depends on Hashtable enumeration order.
-                prjData.gpsRate = (int)(1 / (double)(getHashtableMaxValuesKey(diffList)));
+                prjData.gpsRate = (int)(1 / getHashtableMaxValuesKey(diffList));
                 prjData.invalidDataCount = 0;
             }
             else
             {
-                prjData.gpsRate2 = (int)(1 / (double)(getHashtableMaxValuesKey(diffList)));
+                prjData.gpsRate2 = (int)(1 / getHashtableMaxValuesKey(diffList));
                 prjData.invalidDataCount2 = 0;
             }
 
@@ -1178,10 +1178,10 @@ namespace GPSLoggerVideoLink3.Common
         private static int readMP4BOXInfo(FileStream fs, int bufPos, ref long boxSize, ref string typestr)
         {
             byte[] buf = new byte[8];
-            int num = fs.Read(buf, bufPos, 8);
-            if (num < 8)
+            int bytesRead = fs.Read(buf, bufPos, 8);
+            if (bytesRead < 8)
             {
-                return num;
+                return bytesRead;
             }
 
             //BOXサイズ取得
@@ -1206,10 +1206,10 @@ namespace GPSLoggerVideoLink3.Common
             // bytes.
             if (boxSize == 1)
             {
-                num = fs.Read(buf, bufPos, 8);
-                if (num < 8)
+                bytesRead = fs.Read(buf, bufPos, 8);
+                if (bytesRead < 8)
                 {
-                    return num;
+                    return bytesRead;
                 }
                 //BOXサイズ取得
                 buf_int[0] = buf[7];
@@ -1224,7 +1224,7 @@ namespace GPSLoggerVideoLink3.Common
                 // length for both header forms.
                 boxSize = BitConverter.ToInt64(buf_int, 0) - 8;
             }
-            return num;
+            return bytesRead;
         }
     }
 }
