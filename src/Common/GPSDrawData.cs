@@ -187,8 +187,8 @@ namespace GPSLoggerVideoLink3.Common
                     isSsouthLatitude = true;
                 }
                 double latitudeFactor = 30.9;
-                currentX = (long)((longitude * 1000000.0 - (double)drawGPSBaseData.aveX) * -1.0 * (longitudeFactor / 31.0));
-                currentY = (long)((latitude * 1000000.0 - (double)drawGPSBaseData.aveY) * (latitudeFactor / 31.0));
+                currentX = (long)((longitude * 1000000.0 - drawGPSBaseData.aveX) * -1.0 * (longitudeFactor / 31.0));
+                currentY = (long)((latitude * 1000000.0 - drawGPSBaseData.aveY) * (latitudeFactor / 31.0));
                 currentY *= -1;
                 currentX *= -1;
                 // A zero previous position means "no point yet", so the first point after a start
@@ -254,13 +254,13 @@ namespace GPSLoggerVideoLink3.Common
             gr.DrawRectangle(pen1, new Rectangle(1 + offsetX, offsetY + 1, (int)rect.Size.Width - offsetX - 2, frameHeight));
             // lapDistance is in km, so lapDistance*2 half-kilometre steps fill the width. For
             // example 3 km over 602 px gives a step of 100 px and 6 steps.
-            float gridStep = (rect.Size.Width - (float)offsetX - 2f) / (lapDistance * 2f);
-            int gridCount = (int)((rect.Size.Width - (float)offsetX - 2f) / gridStep);
+            float gridStep = (rect.Size.Width - offsetX - 2f) / (lapDistance * 2f);
+            int gridCount = (int)((rect.Size.Width - offsetX - 2f) / gridStep);
             float distanceLabel = 1f;
             for(int i = 1;i < gridCount;i++)
             {
-                float lineX = (float)i * gridStep + (float)offsetX;
-                gr.DrawLine(pen1, lineX, offsetY, lineX, (float)frameHeight + (float)offsetY);
+                float lineX = i * gridStep + offsetX;
+                gr.DrawLine(pen1, lineX, offsetY, lineX, frameHeight + offsetY);
                 if(GPSCommon.getGraphDistanceString())
                 {
                     int labelX = (int)(lineX - fontSize);
@@ -310,7 +310,7 @@ namespace GPSLoggerVideoLink3.Common
                 // Integer arithmetic: j*frameHeight is divided by speedLineCount before the float
                 // conversion, so line positions are truncated.
                 float lineY = j * frameHeight / speedLineCount;
-                gr.DrawLine(pen1, (float)(1 + offsetX), lineY + offsetY, rect.Size.Width - 2f, lineY + offsetY);
+                gr.DrawLine(pen1, 1 + offsetX, lineY + offsetY, rect.Size.Width - 2f, lineY + offsetY);
             }
         }
 
@@ -410,7 +410,7 @@ namespace GPSLoggerVideoLink3.Common
             for(int i = 0;i < lapListInfo.Count;i++)
             {
                 double[] info = (double[])lapListInfo[i];
-                if(info[0] == (double)lap)
+                if(info[0] == lap)
                 {
                     pointCount = (int)info[1];
                     startIndex = (int)info[2];
@@ -426,7 +426,7 @@ namespace GPSLoggerVideoLink3.Common
             float lapDistance = lapDistanceArr[lap];
             double speed = double.Parse(((string[])gpsTargetList[startIndex])[7]) * 1.852;
             // Y is flipped so 0 km/h sits at boxHeight and maxSpeed at the top.
-            int previousY = (int)((float)boxHeight - speed / maxSpeed * (float)boxHeight) + offsetY;
+            int previousY = (int)(boxHeight - speed / maxSpeed * boxHeight) + offsetY;
             int previousX = offsetX;
             double speedTotal = 0.0;
             for(int j = 1;j < pointCount;j++)
@@ -439,9 +439,9 @@ namespace GPSLoggerVideoLink3.Common
                     break;
                 }
                 double currentSpeed = double.Parse(fields[7]) * 1.852;
-                int currentY = (int)((float)boxHeight - currentSpeed / maxSpeed * (float)boxHeight) + offsetY;
+                int currentY = (int)(boxHeight - currentSpeed / maxSpeed * boxHeight) + offsetY;
                 speedTotal += currentSpeed;
-                int currentX = (int)((rect.Size.Width - (float)offsetX) * (lapDistance / maxDistance) / speedSum * speedTotal) + offsetX;
+                int currentX = (int)((rect.Size.Width - offsetX) * (lapDistance / maxDistance) / speedSum * speedTotal) + offsetX;
                 gr.DrawLine(pen, new Point(previousX, previousY), new Point(currentX, currentY));
                 previousY = currentY;
                 previousX = currentX;
@@ -488,9 +488,9 @@ namespace GPSLoggerVideoLink3.Common
                 double latitude = double.Parse(points[3]);
                 double latitudeFactor = 30.9;
                 double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(latitude / 180.0 * Math.PI) / 648000.0);
-                result.X = (int)(TargetPoint.X / 2 + (double.Parse(points[5]) * 1000000.0 - (double)drawGPSBaseData.aveX) / (double)drawGPSBaseData.scale * (longitudeFactor / 31.0));
+                result.X = (int)(TargetPoint.X / 2 + (double.Parse(points[5]) * 1000000.0 - drawGPSBaseData.aveX) / drawGPSBaseData.scale * (longitudeFactor / 31.0));
                 // As in the NMEA branch, east is to the right and north is up.
-                result.Y = (int)(TargetPoint.Y / 2 + (double.Parse(points[3]) * 1000000.0 - (double)drawGPSBaseData.aveY) * -1.0 / (double)drawGPSBaseData.scale * (latitudeFactor / 31.0));
+                result.Y = (int)(TargetPoint.Y / 2 + (double.Parse(points[3]) * 1000000.0 - drawGPSBaseData.aveY) * -1.0 / drawGPSBaseData.scale * (latitudeFactor / 31.0));
             }
             return result;
         }
@@ -501,15 +501,15 @@ namespace GPSLoggerVideoLink3.Common
         /// </summary>
         public static DPoint GetLongitudePosition(DrawGPSBaseData drawGPSBaseData, Point targetSize, Point position, double areaRate)
         {
-            double latitude = ((double)(targetSize.Y / 2 - position.Y) / 0.996774193548387 * (double)drawGPSBaseData.scale + (double)drawGPSBaseData.aveY) / 1000000.0;
-            double longitude = ((double)position.Y / (double)targetSize.Y * (double)(drawGPSBaseData.maxY - drawGPSBaseData.minY) * areaRate + (double)drawGPSBaseData.minY) / 1000000.0;
+            double latitude = ((targetSize.Y / 2 - position.Y) / 0.996774193548387 * drawGPSBaseData.scale + drawGPSBaseData.aveY) / 1000000.0;
+            double longitude = ((double)position.Y / targetSize.Y * (drawGPSBaseData.maxY - drawGPSBaseData.minY) * areaRate + drawGPSBaseData.minY) / 1000000.0;
             // A southern latitude is unfolded for the cosine, as GetBitMapPosition takes it.
             if(drawGPSBaseData.isSouthLatitude)
             {
                 longitude = 90.0 - longitude;
             }
             double longitudeFactor = Math.Abs(20037077.9445957 * Math.Cos(longitude / 180.0 * Math.PI) / 648000.0);
-            return new DPoint((((double)(targetSize.X / 2 - position.X) * -1.0 / (longitudeFactor / 31.0) * (double)drawGPSBaseData.scale + (double)drawGPSBaseData.aveX) / 1000000.0), latitude);
+            return new DPoint((((targetSize.X / 2 - position.X) * -1.0 / (longitudeFactor / 31.0) * drawGPSBaseData.scale + drawGPSBaseData.aveX) / 1000000.0), latitude);
         }
 
         public static DrawGPSBaseData drawBaseData_Initialize()
@@ -542,12 +542,12 @@ namespace GPSLoggerVideoLink3.Common
             bool result = false;
             double baseX = BaseStart.X;
             double baseY = BaseStart.Y;
-            double baseDeltaX = (double)BaseEnd.X - baseX;
-            double baseDeltaY = (double)BaseEnd.Y - baseY;
+            double baseDeltaX = BaseEnd.X - baseX;
+            double baseDeltaY = BaseEnd.Y - baseY;
             double targetX = TargetStart.X;
             double targetY = TargetStart.Y;
-            double targetDeltaX = (double)TargetEnd.X - targetX;
-            double targetDeltaY = (double)TargetEnd.Y - targetY;
+            double targetDeltaX = TargetEnd.X - targetX;
+            double targetDeltaY = TargetEnd.Y - targetY;
             double denominator = targetDeltaX * baseDeltaY - baseDeltaX * targetDeltaY;
             double offsetX = targetX - baseX;
             double offsetY = targetY - baseY;
@@ -571,16 +571,16 @@ namespace GPSLoggerVideoLink3.Common
                 string[] points = (string[])gpsTrajectory[0];
                 Point bitMapPosition = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), points, analyseNmea: true);
                 SolidBrush brush = new SolidBrush(Color.Blue);
-                gr.FillEllipse(brush, bitMapPosition.X - 3, bitMapPosition.Y - 3, 6, 6);
+                gr.FillEllipse(brush, bitMapPosition.X - 3, bitMapPosition.Y - 3, CONS_GPSTRAJECTORY_STARTEND_POINT_SIZE, CONS_GPSTRAJECTORY_STARTEND_POINT_SIZE);
                 brush.Dispose();
             }
             if(mode.Equals(CONS_GPSTRAJECTORY_GPSPOINT_DECOEMODE_END))
             {
-                string[] points2 = (string[])gpsTrajectory[gpsTrajectory.Count - 1];
-                Point bitMapPosition2 = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), points2, analyseNmea: true);
-                SolidBrush brush2 = new SolidBrush(Color.Green);
-                gr.FillEllipse(brush2, bitMapPosition2.X - 3, bitMapPosition2.Y - 3, 6, 6);
-                brush2.Dispose();
+                string[] points = (string[])gpsTrajectory[gpsTrajectory.Count - 1];
+                Point bitMapPosition = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), points, analyseNmea: true);
+                SolidBrush brush = new SolidBrush(Color.Green);
+                gr.FillEllipse(brush, bitMapPosition.X - 3, bitMapPosition.Y - 3, CONS_GPSTRAJECTORY_STARTEND_POINT_SIZE, CONS_GPSTRAJECTORY_STARTEND_POINT_SIZE);
+                brush.Dispose();
             }
             if(mode.Equals(CONS_GPSTRAJECTORY_GPSPOINT_DECOEMODE_STOP))
             {
@@ -589,11 +589,11 @@ namespace GPSLoggerVideoLink3.Common
                     string[] fields = (string[])gpsTrajectory[i];
                     if(double.Parse(fields[7]) == 0.0)
                     {
-                        Point bitMapPosition3 = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), fields, analyseNmea: true);
-                        gr.DrawEllipse(Pens.Gray, bitMapPosition3.X - 3, bitMapPosition3.Y - 3, 6, 6);
-                        SolidBrush brush3 = new SolidBrush(Color.LightGray);
-                        gr.FillEllipse(brush3, bitMapPosition3.X - 3 + 1, bitMapPosition3.Y - 3 + 1, 4, 4);
-                        brush3.Dispose();
+                        Point bitMapPosition = GetBitMapPosition(pDrawGPSBaseData, new Point((int)gr.VisibleClipBounds.Width, (int)gr.VisibleClipBounds.Height), fields, analyseNmea: true);
+                        gr.DrawEllipse(Pens.Gray, bitMapPosition.X - 3, bitMapPosition.Y - 3, CONS_GPSTRAJECTORY_STOP_POINT_SIZE, CONS_GPSTRAJECTORY_STOP_POINT_SIZE);
+                        SolidBrush brush = new SolidBrush(Color.LightGray);
+                        gr.FillEllipse(brush, bitMapPosition.X - 3 + 1, bitMapPosition.Y - 3 + 1, 4, 4);
+                        brush.Dispose();
                     }
                 }
             }
