@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
+using GPSLoggerVideoLink3.Common;
 using GPSLoggerVideoLink3.Controls;
 
 namespace GPSLoggerVideoLink3
@@ -31,46 +32,46 @@ namespace GPSLoggerVideoLink3
             int iBestSector1Row = -1, iBestSector2Row = -1, iBestSector3Row = -1, iBestSector4Row = -1;
             int iBestSector5Row = -1, iBestSector6Row = -1, iBestSector7Row = -1, iBestSector8Row = -1;
             int iBestSector9Row = -1, iBestSector10Row = -1;
-            // Only the first row is checked. The marker "       -" (seven spaces then a dash)
+            // Only the first row is checked. The marker NO_SECTOR (seven spaces then a dash)
             // means the sector is unused, and its best row stays -1 so no row is highlighted. The
             // index passed is the column number plus one.
-            if (((String[])alDataList[0])[9].Equals("       -") == false)
+            if (((String[])alDataList[0])[9].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector1Row = GPSLapDataControlForm.getBestLap(alDataList, 10);
             }
-            if (((String[])alDataList[0])[10].Equals("       -") == false)
+            if (((String[])alDataList[0])[10].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector2Row = GPSLapDataControlForm.getBestLap(alDataList, 11);
             }
-            if (((String[])alDataList[0])[11].Equals("       -") == false)
+            if (((String[])alDataList[0])[11].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector3Row = GPSLapDataControlForm.getBestLap(alDataList, 12);
             }
-            if (((String[])alDataList[0])[12].Equals("       -") == false)
+            if (((String[])alDataList[0])[12].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector4Row = GPSLapDataControlForm.getBestLap(alDataList, 13);
             }
-            if (((String[])alDataList[0])[13].Equals("       -") == false)
+            if (((String[])alDataList[0])[13].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector5Row = GPSLapDataControlForm.getBestLap(alDataList, 14);
             }
-            if (((String[])alDataList[0])[14].Equals("       -") == false)
+            if (((String[])alDataList[0])[14].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector6Row = GPSLapDataControlForm.getBestLap(alDataList, 15);
             }
-            if (((String[])alDataList[0])[15].Equals("       -") == false)
+            if (((String[])alDataList[0])[15].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector7Row = GPSLapDataControlForm.getBestLap(alDataList, 16);
             }
-            if (((String[])alDataList[0])[16].Equals("       -") == false)
+            if (((String[])alDataList[0])[16].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector8Row = GPSLapDataControlForm.getBestLap(alDataList, 17);
             }
-            if (((String[])alDataList[0])[17].Equals("       -") == false)
+            if (((String[])alDataList[0])[17].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector9Row = GPSLapDataControlForm.getBestLap(alDataList, 18);
             }
-            if (((String[])alDataList[0])[18].Equals("       -") == false)
+            if (((String[])alDataList[0])[18].Equals(GPSAnalyze.NO_SECTOR) == false)
             {
                 iBestSector10Row = GPSLapDataControlForm.getBestLap(alDataList, 19);
             }
