@@ -1240,7 +1240,7 @@ namespace GPSLoggerVideoLink3.Controls
 				int seTime = (int)(float.Parse(result[2]) + vInfo.videoEncodedFrameRate*dispTime + offsetFrame);
 				int count = int.Parse( result[2] ) + offsetFrame;
 				string start = count.ToString();
-				string line = "Subtitle(last, \"Top Speed:          km/h\", " + (int)(px) + "," + (int)( py + fontSize * 0.5f ) + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
+				string line = "Subtitle(last, \"Top Speed:          km/h\", " + px + "," + (int)( py + fontSize * 0.5f ) + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
 				lines.Add( line );
 				string speed = result[0];
 				// Speeds are left-padded to three characters so the digits line up in the label
@@ -1254,10 +1254,10 @@ namespace GPSLoggerVideoLink3.Controls
 					speed = " " + speed;
 				}
 				// The value is drawn 7 font sizes to the right at 1.5 times the label size.
-				line = "Subtitle(last, \"" + speed + "\", " + (int)(px+fontSize*7) + "," + (int)( py ) + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize*1.5 + ")";
+				line = "Subtitle(last, \"" + speed + "\", " + (int)(px+fontSize*7) + "," + py + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize*1.5 + ")";
 				lines.Add( line );
 
-				line = "Subtitle(last, \"Bottom Speed:       km/h\", " + (int)(px) + "," + (int)( py + fontSize * 1.5 + fontSize * 0.5 ) + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
+				line = "Subtitle(last, \"Bottom Speed:       km/h\", " + px + "," + (int)( py + fontSize * 1.5 + fontSize * 0.5 ) + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
 				lines.Add( line );
 				speed = result[1];
 				if( speed.Length == 1 )
@@ -1443,9 +1443,9 @@ namespace GPSLoggerVideoLink3.Controls
 
 					// The gap line is drawn first, with the best-sector line one font size below
 					// it.
-					string line2 = "Subtitle(last, \"            Gap     " + result + "\", " + (int)(sx) + "," + (int)( sy ) + ", " + (int)(start) + ", " + (int)(seTime) + ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
+					string line2 = "Subtitle(last, \"            Gap     " + result + "\", " + sx + "," + sy + ", " + start + ", " + seTime + ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
 					lines.Add( line2 );
-					string line = "Subtitle(last, \"Best Lap Sector " + bestLapIdx.ToString().PadLeft(3) + "  " + curTime + "\", " + (int)(sx) + "," + (int)( sy+fontSize ) + ", " + (int)(start) + ", " + (int)(seTime)+ ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
+					string line = "Subtitle(last, \"Best Lap Sector " + bestLapIdx.ToString().PadLeft(3) + "  " + curTime + "\", " + sx + "," + (int)( sy+fontSize ) + ", " + start + ", " + seTime+ ", \"" + GPSCommon.getFontName() + "\", " + fontSize + ")";
 					lines.Add( line );
 				}
 			}
