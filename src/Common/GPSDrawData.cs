@@ -283,22 +283,22 @@ namespace GPSLoggerVideoLink3.Common
             }
             if(font.Style == FontStyle.Bold)
             {
-                gr.DrawString(maxSpeed.ToString() ?? "", font, brush, new Point(0, 0));
+                gr.DrawString(maxSpeed.ToString(), font, brush, new Point(0, 0));
                 gr.DrawString("km/h", font, brush, new Point(0, (int)fontSize - 1));
                 gr.DrawString("0km/h", font, brush, new Point(0, frameHeight + 1 - (int)fontSize + offsetY));
-                gr.DrawString(maxSpeed.ToString() ?? "", font, brush, new Point(2, 0));
+                gr.DrawString(maxSpeed.ToString(), font, brush, new Point(2, 0));
                 gr.DrawString("km/h", font, brush, new Point(2, (int)fontSize - 1));
                 gr.DrawString("0km/h", font, brush, new Point(2, frameHeight + 1 - (int)fontSize + offsetY));
-                gr.DrawString(maxSpeed.ToString() ?? "", font, brush, new Point(0, 2));
+                gr.DrawString(maxSpeed.ToString(), font, brush, new Point(0, 2));
                 gr.DrawString("km/h", font, brush, new Point(0, (int)fontSize + 1));
                 gr.DrawString("0km/h", font, brush, new Point(0, frameHeight + 3 - (int)fontSize + offsetY));
-                gr.DrawString(maxSpeed.ToString() ?? "", font, brush, new Point(2, 2));
+                gr.DrawString(maxSpeed.ToString(), font, brush, new Point(2, 2));
                 gr.DrawString("km/h", font, brush, new Point(2, (int)fontSize + 1));
                 gr.DrawString("0km/h", font, brush, new Point(2, frameHeight + 3 - (int)fontSize + offsetY));
             }
             else
             {
-                gr.DrawString(maxSpeed.ToString() ?? "", font, brush, new Point(1, 1));
+                gr.DrawString(maxSpeed.ToString(), font, brush, new Point(1, 1));
                 gr.DrawString("km/h", font, brush, new Point(1, (int)fontSize));
                 gr.DrawString("0km/h", font, brush, new Point(1, frameHeight + 2 - (int)fontSize + offsetY));
             }
