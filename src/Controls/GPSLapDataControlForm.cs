@@ -46,7 +46,7 @@ namespace GPSLoggerVideoLink3.Controls
             commands.Controls.Add(startSectorLabel);
             startSectorBox.DropDownStyle = ComboBoxStyle.DropDownList;
             fillStartSector();
-            startSectorBox.SelectedIndexChanged += startSectorBox_SelectedIndexChanged;
+            startSectorBox.SelectedIndexChanged += new EventHandler(startSectorBox_SelectedIndexChanged);
             commands.Controls.Add(startSectorBox);
             addButton(commands, Resources.GPS_FileMenuFile_Print, new EventHandler(printButton_Click));
             addButton(commands, Resources.GPS_Report_Title, new EventHandler(printTenButton_Click));

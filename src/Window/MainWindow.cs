@@ -69,7 +69,7 @@ namespace GPSLoggerVideoLink3.Window
             statusLabel.Height = 40;
             map.Dock = DockStyle.Fill;
             map.BackColor = Color.White;
-            map.MouseClick += map_MouseClick;
+            map.MouseClick += new MouseEventHandler(map_MouseClick);
             map.SizeChanged += new EventHandler(map_SizeChanged);
             Controls.Add(map);
             Controls.Add(commandPanel);
