@@ -111,22 +111,22 @@ namespace GPSLoggerVideoLink3.Controls
                 // Field 7 times 1.852 is the km/h value that is plotted. Times 1000/3600 gives
                 // metres per second, and dividing by gpsRate1 gives the metres covered by one
                 // sample. Example: 10 → 18.52 km/h → 5.14 m/s → 1.03 m at rate 5.
-                total1 += (float)(float.Parse(item[7]) * 1.852f * 1000 / (3600 * this.gpsRate1));
+                total1 += float.Parse(item[7]) * 1.852f * 1000 / (3600 * this.gpsRate1);
             }
             for (int i = 0; i < selgpsTrajectory2.Count; i++)
             {
                 string[] item = (string[])selgpsTrajectory2[i];
-                total2 += (float)(float.Parse(item[7]) * 1.852f*1000 / (3600 * this.gpsRate2));
+                total2 += float.Parse(item[7]) * 1.852f*1000 / (3600 * this.gpsRate2);
             }
             // The longer of the two tracks sets the distance axis length in whole metres.
             // totalTime likewise takes the larger sample count.
             if (total1 > total2)
             {
-                this.totalDistance = ((int)total1);
+                this.totalDistance = (int)total1;
             }
             else
             {
-                this.totalDistance = ((int)total2);
+                this.totalDistance = (int)total2;
             }
             int count1 = selgpsTrajectory.Count;
             int count2 = selgpsTrajectory2.Count;
@@ -187,7 +187,7 @@ namespace GPSLoggerVideoLink3.Controls
                             for (int j = index + 1; j < selgpsTrajectory.Count; j++)
                             {
                                 string[] item = (string[])selgpsTrajectory[j];
-                                total += (float)(float.Parse(item[7]) * 1.852f * 1000 / (3600 * rate));
+                                total += float.Parse(item[7]) * 1.852f * 1000 / (3600 * rate);
                                 if (i <= (int)total)
                                 {
                                     list[i] = j;
@@ -266,7 +266,7 @@ namespace GPSLoggerVideoLink3.Controls
                     for (int j = trackIndex; j < selgpsTrajectory.Count && total <= i; j++)
                     {
                         before = float.Parse(((string[])selgpsTrajectory[j])[7])*1.852f;
-                        total +=(float)(before * 1000 / (3600 * gpsRate1));
+                        total += before * 1000 / (3600 * gpsRate1);
                         if (i <= (int)total)
                         {
                             trackIndex = j+1;
@@ -277,7 +277,7 @@ namespace GPSLoggerVideoLink3.Controls
                     for (int j = trackIndex2; j < selgpsTrajectory2.Count && total2 <= i; j++)
                     {
                         before2 = float.Parse(((string[])selgpsTrajectory2[j])[7]) * 1.852f;
-                        total2 += (float)(before2 * 1000 / (3600 * gpsRate2));
+                        total2 += before2 * 1000 / (3600 * gpsRate2);
 
                         if (i <= (int)total2)
                         {
